@@ -123,20 +123,20 @@ namespace Solvimex.Display.Color
 							// Entries at exactly 0 or 65535 are skipped. Clamped points carry no
 							// gamma information, and skipping them avoids log(0) and division by
 							// log(1).
-							if (gv1 > 0 && gv1 < 65535)
+							if (i > 0 && gv1 > 0 && gv1 < 65535)
 							{
 								gv = (double)gv1 / 65535.0;
 								double mm = (double)i / sz;
 								Debug.WriteLine(String.Format("{0} {1}", gv, mm));
-								tg += Math.Log10((double)i / sz) / Math.Log10((double)gv1 / 65535.0);
+								tg += Math.Log10((double)gv1 / 65535.0) / Math.Log10((double)i / sz);
 								gc++;
 							}
 						}
 
 						if (gc > 0 && tg > 0.0)
 						{
-							// Gamma is the reciprocal of the average ratio log(i/n) /
-							// log(v/65535).
+							// Gamma is the reciprocal of the average ratio log(v/65535) /
+							// log(i/n).
 							gamma = 1.0 / (tg / (double)gc);
 						}
 					}
@@ -155,7 +155,7 @@ namespace Solvimex.Display.Color
 						for (i = 0; i < ramp.Length; i++)
 						{
 							gv1 = ramp[i];
-							if (gv1 > 0 && gv1 < 65535)
+							if (i > 0 && gv1 > 0 && gv1 < 65535)
 							{
 								// Contrast scales defaultcontrast by the inverse of the average of
 								// v^gamma / (i/n), using the gamma already rounded above.

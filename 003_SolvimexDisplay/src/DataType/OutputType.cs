@@ -1,5 +1,4 @@
 using System;
-using Solvimex.Display.Generics;
 
 namespace Solvimex.Display.DataType
 {

@@ -33,6 +33,14 @@ namespace Solvimex.Display.DataType
 		/// <summary>等しい演算子を拒否する</summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool op_Inequality(ValueType a, ValueType b) { return !(ValueType.Equals(a, b)); }
+
+		public static bool operator ==(PointL a, PointL b) { return a._x == b._x && a._y == b._y; }
+
+		public static bool operator !=(PointL a, PointL b) { return !(a == b); }
+
+		public override bool Equals(object obj) { return obj is PointL && this == (PointL)obj; }
+
+		public override int GetHashCode() { return _x ^ (_y << 16); }
 		#endregion
 
 		#region Method Overide

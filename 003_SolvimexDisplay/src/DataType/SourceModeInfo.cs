@@ -2,7 +2,6 @@ using System;
 using System.Xml.Schema;
 using System.Xml;
 using System.Xml.Serialization;
-using Solvimex.Display.StaticText;
 
 namespace Solvimex.Display.DataType
 {

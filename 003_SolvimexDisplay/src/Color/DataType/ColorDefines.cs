@@ -32,3 +32,23 @@ namespace Solvimex.Display.Color.DataType
         public const double SaturationStep = 1.0;
     }
 }
+
+namespace Solvimex.Display.Color.DataType
+{
+    public enum ColorParam
+    {
+        Gamma = 0,
+        Brightness,
+        Contrast,
+        Hue,
+        Saturation
+    }
+
+    public enum ColorChannel
+    {
+        White = 0,
+        Red,
+        Green,
+        Blue
+    }
+}
