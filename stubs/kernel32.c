@@ -11,6 +11,8 @@
  *   ports W0 .. W15        digital port words: group, type, plug, priority x 4 (absent: fails)
  *   i2c SLAVE VALUE        byte the EC's I2C transfer returns from SLAVE
  */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -181,4 +183,34 @@ int32_t CloseHandle(void *handle)
     free(d->val);
     free(d);
     return 1;
+}
+
+void *LoadLibraryW(const uint16_t *name)
+{
+    const char *want = "user32.dll";
+    for (; *want; want++, name++) {
+        uint16_t c = *name;
+        if (c >= 'A' && c <= 'Z') c += 'a' - 'A';
+        if (c != (uint16_t)*want) return NULL;
+    }
+    if (*name) return NULL;
+    Dl_info self;
+    char path[4096];
+    if (dladdr((void *)LoadLibraryW, &self) && self.dli_fname && strrchr(self.dli_fname, '/')) {
+        int dir = (int)(strrchr(self.dli_fname, '/') - self.dli_fname);
+        snprintf(path, sizeof path, "%.*s/libuser32.so", dir, self.dli_fname);
+        void *h = dlopen(path, RTLD_NOW);
+        if (h) return h;
+    }
+    return dlopen("libuser32.so", RTLD_NOW);
+}
+
+void *GetProcAddress(void *module, const char *name)
+{
+    return module ? dlsym(module, name) : NULL;
+}
+
+int32_t FreeLibrary(void *module)
+{
+    return module && dlclose(module) == 0;
 }

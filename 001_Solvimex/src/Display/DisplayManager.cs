@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 using Solvimex.Display.Control;
 using Solvimex.Display.Storage.RegistryKeyDB;
-using Solvimex.Display.Type;
+using Solvimex.Display.DataType;
 using Solvimex.Display.WorkAround;
 
 namespace Solvimex.Display
@@ -468,7 +468,7 @@ namespace Solvimex.Display
             DisplayItem curitembak = null;
             int nLCDCnt = 0;
             bool isFindInternal = false;
-            Type.DisplayItem maybeitem = null;
+            DataType.DisplayItem maybeitem = null;
             string maybekey = null;
 
             maybeitem = null;
@@ -658,11 +658,11 @@ namespace Solvimex.Display
                     }
                 }
 
-                Type.DisplayItem confionditem = null;
+                DataType.DisplayItem confionditem = null;
 
                 // "conf" and "save" are never in OrderKeys. They are appended after the ordered
                 // keys when their stored item is shown.
-                using (confionditem = new Type.DisplayItem())
+                using (confionditem = new DataType.DisplayItem())
                 {
                     if (this.storage.ReadItem("conf", ref confionditem))
                     {
@@ -1436,7 +1436,7 @@ namespace Solvimex.Display
                     return true;
                 }
 
-                if (curitem[0].Rotation != default(Type.Rotation) && curitem[0].Rotation != Type.Rotation.Rotate0)
+                if (curitem[0].Rotation != default(Rotation) && curitem[0].Rotation != Rotation.Rotate0)
                 {
                     return true;
                 }
@@ -1447,7 +1447,7 @@ namespace Solvimex.Display
                 if (dmi.ActiveSize.X == 0 || dmi.ActiveSize.Y == 0)
                 {
                     dmi.ActiveSize = new Region2D(1024, 768);
-                    dmi.vSyncFreq = new Solvimex.Display.Type.Rational(60, 1);
+                    dmi.vSyncFreq = new Solvimex.Display.DataType.Rational(60, 1);
                 }
 
                 Region2D sizeactivecheck = dmi.ActiveSize;

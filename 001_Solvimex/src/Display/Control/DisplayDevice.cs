@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Solvimex.Display.WorkAround;
-using Solvimex.Display.Type;
+using Solvimex.Display.DataType;
 
 namespace Solvimex.Display.Control
 {
@@ -976,13 +976,13 @@ namespace Solvimex.Display.Control
         }
 
 
-        protected abstract DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag);
+        protected internal abstract DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag);
         protected abstract DisplayErrorCode CallSetPrimaryResolution(DisplayItem item);
         protected abstract DisplayErrorCode CallGetCurrentDisplay(ref DisplayItem item, ref DisplayProcFlag flag);
         protected abstract DisplayErrorCode CallGetAllDisplayPaths(ref DisplayItem item);
         protected abstract DisplayErrorCode CallGetAvailableDisplays(QueryMultiPath queryMultiPath, ref List<string> keys);
 
-        protected abstract DisplayErrorCode CallGetEDID(DisplayPathInfo path, ref List<byte> edid);
+        protected internal abstract DisplayErrorCode CallGetEDID(DisplayPathInfo path, ref List<byte> edid);
         protected abstract DisplayErrorCode CallGetPreferredMode(DisplayPathInfo path, ref TargetModeInfo mode);
         protected abstract DisplayErrorCode CallReadI2C(DisplayPathInfo path, uint address, uint subaddress, ref List<byte> buffer);
         protected abstract DisplayErrorCode CallWriteI2C(DisplayPathInfo path, uint address, uint subaddress, List<byte> buffer);

@@ -1,6 +1,7 @@
 namespace Solvimex.Display.Control.AMD
 {
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Same order as the CCD AMD fix, but with no vendor filter on the adapter path.

@@ -1,6 +1,7 @@
 namespace Solvimex.Display.Control.CCD
 {
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Relabels one DVI or HDMI path as external DisplayPort when the hotkey flags show DVI and DP

@@ -1,6 +1,7 @@
 namespace Solvimex.Display.Control.CCD
 {
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// AMD-only fix for the CCD path: the digital ports in ascending TargetID order take the labels

@@ -1,6 +1,7 @@
 namespace Solvimex.Display.Control.CCD
 {
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Intel counterpart of the AMD CCD fix, but the labels are given from the highest TargetID

@@ -2,6 +2,7 @@ namespace Solvimex.Display.Control.CCD
 {
     using System;
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Relabels the first matching external DP path as HD15 on Intel adapters whose device ID and

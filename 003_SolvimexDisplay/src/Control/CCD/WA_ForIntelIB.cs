@@ -2,6 +2,7 @@ namespace Solvimex.Display.Control.CCD
 {
     using System;
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     //IntelIBの場合ののHALのバグ(返答不正)があるPCを識別
 	internal class WA_ForIntelIB : Solvimex.Display.WorkAround.WorkAroundFramework

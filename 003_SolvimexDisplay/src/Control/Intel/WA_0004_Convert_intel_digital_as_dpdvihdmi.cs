@@ -2,6 +2,7 @@ namespace Solvimex.Display.Control.Intel
 {
     using System;
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Assigns DP and HDMI labels to the digital paths in TargetID order from the hotkey flags. On

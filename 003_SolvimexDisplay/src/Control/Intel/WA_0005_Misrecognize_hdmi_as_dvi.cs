@@ -1,6 +1,7 @@
 namespace Solvimex.Display.Control.Intel
 {
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Relabels every DVI path as HDMI when the hotkey flags expect HDMI and the reported counts

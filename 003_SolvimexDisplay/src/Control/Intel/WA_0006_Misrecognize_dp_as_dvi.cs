@@ -2,6 +2,7 @@ namespace Solvimex.Display.Control.Intel
 {
     using System;
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Relabels the lowest-TargetID available DVI path as DP when the DVI or DP counts differ from

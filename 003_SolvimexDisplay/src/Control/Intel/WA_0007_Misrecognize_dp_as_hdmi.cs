@@ -2,6 +2,7 @@ namespace Solvimex.Display.Control.Intel
 {
     using System;
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Same rule as the DP/DVI fix, but the lowest-TargetID HDMI path is relabelled as DP.

@@ -1,6 +1,7 @@
 namespace Solvimex.Display.Control.Intel
 {
     using Solvimex.Display.DataType;
+    using Solvimex.Display.WorkAround;
 
     /// <summary>
     /// Labels the lowest TargetID as DP or DVI, and the next one as DVI, from the DVIxDpChange and

@@ -9,8 +9,7 @@ namespace Solvimex.Display.Control.AMD
     using Solvimex.Display.Control.Intel;
     using Solvimex.Display.Control.Legacy;
     using Solvimex.Display.Control.NVIDIA;
-    using Solvimex.Display.Type;
-    using Solvimex.Display.Type.Argument;
+    using Solvimex.Display.DataType;
     using Solvimex.Display.WorkAround;
     using Solvimex.Display.Control.CCD;
 
@@ -25,7 +24,7 @@ namespace Solvimex.Display.Control.AMD
         {
             if (hADLApi != null)
             {
-                Module1.FreeLibrary(hADLApi);
+                NativeMethods.FreeLibrary((IntPtr)hADLApi);
                 hADLApi = null;
             }
 
@@ -83,7 +82,7 @@ namespace Solvimex.Display.Control.AMD
         /// On XP the display is set by ADL and then, when the item requests source resolution, it
         /// is applied again through the legacy device. On other OS types ADL alone is used.
         /// </summary>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             DisplayErrorCode ret;
             if (NowOSType == OSType.XP)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Collections;
-using Solvimex.Display.Type;
+using Solvimex.Display.DataType;
 
 namespace Solvimex.Display.Control.CCD
 {
@@ -33,7 +33,7 @@ namespace Solvimex.Display.Control.CCD
             return ret;
         }
 
-        protected override DisplayErrorCode CallGetEDID(DisplayPathInfo path, ref List<byte> edid)
+        protected internal override DisplayErrorCode CallGetEDID(DisplayPathInfo path, ref List<byte> edid)
         {
             DisplayErrorCode ret = DisplayErrorCode.NotSupport;
             

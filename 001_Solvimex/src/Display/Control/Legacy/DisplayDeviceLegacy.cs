@@ -5,14 +5,14 @@ using System.Collections.Generic;
 namespace Solvimex.Display.Control.Legacy
 {
     using Solvimex.Display.Control;
-    using Solvimex.Display.Type;
+    using Solvimex.Display.DataType;
     using System.Runtime.InteropServices;
     using System.Security;
     /// <summary>
     /// Fallback device. Every query here reports NotSupport, and the device is used directly to
     /// apply source-resolution settings after a vendor switch.
     /// </summary>
-    internal class DisplayDeviceLegacy : DisplayDevice
+    internal partial class DisplayDeviceLegacy : DisplayDevice
     {
         /// <summary>
         /// Path enumeration is not available on this device, so callers have to get paths from
@@ -32,7 +32,7 @@ namespace Solvimex.Display.Control.Legacy
         /// <summary>
         /// No EDID source is available here, so callers get NotSupport and not an empty buffer.
         /// </summary>
-        protected override DisplayErrorCode CallGetEDID(DisplayPathInfo path, 
+        protected internal override DisplayErrorCode CallGetEDID(DisplayPathInfo path, 
             ref List<byte> edid)
         {
             DisplayErrorCode ret = DisplayErrorCode.NotSupport;
@@ -144,7 +144,7 @@ namespace Solvimex.Display.Control.Legacy
         {
             if (hGDIApi != null)
             {
-                Module1.FreeLibrary(hGDIApi);
+                NativeMethods.FreeLibrary((IntPtr)hGDIApi);
                 hGDIApi = null;
             }
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Solvimex.Display.Type;
+using Solvimex.Display.DataType;
 using System.Collections;
 
 
@@ -9,7 +9,7 @@ namespace Solvimex.Display.Control.NVIDIA
     /// <summary>
     /// このクラスは DisplayDevice クラスを継承した NVIDIA 制御クラスです
     /// </summary>
-    class DisplayDeviceNVIDIA : DisplayDevice
+    partial class DisplayDeviceNVIDIA : DisplayDevice
     {
         /// <summary>
         /// 各物理アダプタのハンドルを格納します
@@ -24,16 +24,14 @@ namespace Solvimex.Display.Control.NVIDIA
 
         /// <summary>
         /// DisplayDevice クラスを継承した NVISIA 制御クラスのインスタンスを初期化します。
+        /// The adapter is supported only where the NVIDIA driver library is present.
         /// </summary>
-        /// <param name="feTerminal">Front End のターミナルモード</param>
-        /// <param name="foTerminal">Front End の家庭モード</param>
-        /// <param name="monitor">Viewer の特定用表示先モニター番号 (1 ~ )</param>
-        /// <param name="app">main app class</param>
-        /// <param name="ap">Application Profile</param>
-        /// <param name="log">external logger</param>
-        public DisplayDeviceNVIDIA(bool feTerminal, bool foTerminal, TerminalMode terminalMode, int monitor, IAppCommon app, ApplicationProfile ap, Logger log)
-            : base(feTerminal, foTerminal, terminalMode, monitor, app, ap, log)
+        public DisplayDeviceNVIDIA()
         {
+            ListGPUHandle = new List<UInt32>();
+            gpuType = GPUType.nVIDIA;
+            hNvApi = NativeMethods.LoadLibrary(NvApiLibrary);
+            isSupported = (hNvApi != IntPtr.Zero);
         }
 
 
@@ -47,7 +45,7 @@ namespace Solvimex.Display.Control.NVIDIA
         /// <param name="item">適用するデバイスの配置情報、パターン</param>
         /// <param name="flag">処理フラグ</param>
         /// <returns>エラーコード</returns>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             // Every apply goes through this check, so an unsupported adapter returns NotSupport
             // before any device is touched.
@@ -327,6 +325,11 @@ namespace Solvimex.Display.Control.NVIDIA
         /// </summary>
         private void ReleaseManagedResources()
         {
+            if (hNvApi != IntPtr.Zero)
+            {
+                NativeMethods.FreeLibrary(hNvApi);
+                hNvApi = IntPtr.Zero;
+            }
         }
 
         /// <summary>

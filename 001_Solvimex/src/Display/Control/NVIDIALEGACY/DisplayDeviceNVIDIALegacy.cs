@@ -5,7 +5,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
 {
     using Solvimex.Display.Control;
     using Solvimex.Display.Control.Legacy;
-    using Solvimex.Display.Type;
+    using Solvimex.Display.DataType;
     using System.Runtime.InteropServices;
     using System.Security;
     internal partial class DisplayDeviceNVIDIALegacy : DisplayDevice
@@ -15,7 +15,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         /// After a successful switch it returns RequireNext if the item asks for source resolution,
         /// so the caller knows a further step is still needed.
         /// </summary>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             if (!isSupported)
             {
@@ -55,7 +55,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         /// EDID reads are passed on to ddNVIDIA. They are only attempted when this device is
         /// supported.
         /// </summary>
-        protected override DisplayErrorCode CallGetEDID(DisplayPathInfo path, 
+        protected internal override DisplayErrorCode CallGetEDID(DisplayPathInfo path, 
             ref List<byte> edid)
         {
             if (!isSupported)
@@ -220,7 +220,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
             {
                 if (hNvCplLib != null)
                 {
-                    Module1.FreeLibrary(hNvCplLib);
+                    NativeMethods.FreeLibrary((IntPtr)hNvCplLib);
 
                 }
                 hNvCplLib = null;
@@ -335,7 +335,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
             {
                 if (hNvCplLib != null)
                 {
-                    Module1.FreeLibrary(hNvCplLib);
+                    NativeMethods.FreeLibrary((IntPtr)hNvCplLib);
                     hNvCplLib = null;
                 }
                 referencLibCnt = 0;

@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
-using Solvimex.Display.Type;
+using Solvimex.Display.DataType;
 namespace Solvimex.Display.Storage.RegistryKeyDB
 {
 	partial class StorageRegistryKey : IDisplayStorage
@@ -52,8 +52,8 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 				SourceModeInfo source = new SourceModeInfo(	(UInt32)(int)subKey.GetValue("Width", (int)pathinfo.SourceMode.Width),
 																	(UInt32)(int)subKey.GetValue("Height", (int)pathinfo.SourceMode.Height),
 																	(ColorFormat)subKey.GetValue("PixelFormat", (int)pathinfo.SourceMode.PixelFormat),
-																	new Solvimex.Display.Type.PointL((int)subKey.GetValue("PosX", pathinfo.SourceMode.Position.X), (int)subKey.GetValue("PosY", pathinfo.SourceMode.Position.Y)),
-																	new Solvimex.Display.Type.PointL((int)subKey.GetValue("GridX", pathinfo.SourceMode.Grid.X), (int)subKey.GetValue("GridY", pathinfo.SourceMode.Grid.Y)));
+																	new Solvimex.Display.DataType.PointL((int)subKey.GetValue("PosX", pathinfo.SourceMode.Position.X), (int)subKey.GetValue("PosY", pathinfo.SourceMode.Position.Y)),
+																	new Solvimex.Display.DataType.PointL((int)subKey.GetValue("GridX", pathinfo.SourceMode.Grid.X), (int)subKey.GetValue("GridY", pathinfo.SourceMode.Grid.Y)));
 				pathinfo.SourceMode = source;
 				// Each subkey handle is closed before the variable is reused for the next subkey;
 				// on an exception the currently open one is not closed.
@@ -64,10 +64,10 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 					throw new System.Exception("Cannot Open Registry");
 				}
 				TargetModeInfo target = new TargetModeInfo(	(Int64)subKey.GetValue("PixelRate", pathinfo.TargetMode.PixelRate),
-																	new Solvimex.Display.Type.Rational((UInt32)(int)subKey.GetValue("hSyncFreqN", (int)pathinfo.TargetMode.hSyncFreq.Numerator), (UInt32)(int)subKey.GetValue("hSyncFreqD", (int)pathinfo.TargetMode.hSyncFreq.Denominator)),
-																	new Solvimex.Display.Type.Rational((UInt32)(int)subKey.GetValue("vSyncFreqN", (int)pathinfo.TargetMode.vSyncFreq.Numerator), (UInt32)(int)subKey.GetValue("vSyncFreqD", (int)pathinfo.TargetMode.vSyncFreq.Denominator)),
-																	new Solvimex.Display.Type.Region2D((UInt32)(int)subKey.GetValue("ActiveSizeX", (int)pathinfo.TargetMode.ActiveSize.X), (UInt32)(int)subKey.GetValue("ActiveSizeY", (int)pathinfo.TargetMode.ActiveSize.Y)),
-																	new Solvimex.Display.Type.Region2D((UInt32)(int)subKey.GetValue("TotalSizeX", (int)pathinfo.TargetMode.TotalSize.X), (UInt32)(int)subKey.GetValue("TotalSizeY", (int)pathinfo.TargetMode.TotalSize.Y)),
+																	new Solvimex.Display.DataType.Rational((UInt32)(int)subKey.GetValue("hSyncFreqN", (int)pathinfo.TargetMode.hSyncFreq.Numerator), (UInt32)(int)subKey.GetValue("hSyncFreqD", (int)pathinfo.TargetMode.hSyncFreq.Denominator)),
+																	new Solvimex.Display.DataType.Rational((UInt32)(int)subKey.GetValue("vSyncFreqN", (int)pathinfo.TargetMode.vSyncFreq.Numerator), (UInt32)(int)subKey.GetValue("vSyncFreqD", (int)pathinfo.TargetMode.vSyncFreq.Denominator)),
+																	new Solvimex.Display.DataType.Region2D((UInt32)(int)subKey.GetValue("ActiveSizeX", (int)pathinfo.TargetMode.ActiveSize.X), (UInt32)(int)subKey.GetValue("ActiveSizeY", (int)pathinfo.TargetMode.ActiveSize.Y)),
+																	new Solvimex.Display.DataType.Region2D((UInt32)(int)subKey.GetValue("TotalSizeX", (int)pathinfo.TargetMode.TotalSize.X), (UInt32)(int)subKey.GetValue("TotalSizeY", (int)pathinfo.TargetMode.TotalSize.Y)),
 																	(UInt32)(int)subKey.GetValue("VideoStandard", (int)pathinfo.TargetMode.VideoStandard),
 																	(ScanlineOrdering)(int)subKey.GetValue("ScanLineOrdering", (int)pathinfo.TargetMode.ScanLineOrdering));
 				pathinfo.TargetMode = target;

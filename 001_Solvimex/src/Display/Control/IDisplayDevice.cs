@@ -1,0 +1,7 @@
+namespace Solvimex.Display.Control
+{
+    /// <summary>The display device interface the device chain implements.</summary>
+    internal interface IDisplayDevice
+    {
+    }
+}
