@@ -69,10 +69,14 @@ namespace FnF5_2.Tests
         }
 
         [Fact]
-        public void CreateInstanceWithoutTheDisplayStandInFindsNothing()
+        public void NoVendorLibraryAndNoAdapterDescriptionGiveNothing()
         {
-            Assert.Null(DisplayDevice.CreateInstance());
             Assert.Null(DisplayDevice.CreateInstanceByRealGPU());
+            using (DisplayDevice dev = DisplayDevice.CreateInstance())
+            {
+                Assert.Equal(0, dev.GetCurrentDisplay().Count);
+                Assert.Equal(0, dev.GetAllDisplayPaths().Count);
+            }
         }
 
         [Fact]

@@ -21,6 +21,12 @@ namespace FnF5_2.Tests
         {
             Environment.SetEnvironmentVariable("STUB_MACHINE", null);
             File.Delete(file);
+            File.Delete(file + ".state");
+        }
+
+        public string State
+        {
+            get { return File.Exists(file + ".state") ? File.ReadAllText(file + ".state") : ""; }
         }
     }
 }
