@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using Solvimex.Display.DataType;
+using Solvimex.Display.Storage;
 namespace Solvimex.Display.Storage.RegistryKeyDB
 {
 	partial class StorageRegistryKey : IDisplayStorage
