@@ -6,7 +6,6 @@ using Solvimex.Display.DataType;
 using Solvimex.Display.MessageWindow.Defines;
 using Microsoft.Win32;
 using Solvimex.BIOS;
-using Solvimex.Display.Common;
 
 
 namespace TDUNotify
