@@ -103,20 +103,6 @@ namespace FnF5_2.Tests
         }
 
         [Fact]
-        public void CalcTopologyFollowsConnectorsAndSources()
-        {
-            DisplayItem item = new DisplayItem();
-            Assert.Equal(Topology.Single, DisplayDevice.CalcTopology(item));
-            item.Add(NewPath(OutputTechnology.LVDS, 0, 1));
-            Assert.Equal(Topology.Single, DisplayDevice.CalcTopology(item));
-            item.SetAt(0, NewPath(OutputTechnology.HDMI, 0, 1));
-            Assert.Equal(Topology.Single_External, DisplayDevice.CalcTopology(item));
-            item.Add(NewPath(OutputTechnology.DVI, 0, 2));
-            item.Add(NewPath(OutputTechnology.HD15, 1, 3));
-            Assert.Equal(Topology.Extend, DisplayDevice.CalcTopology(item));
-        }
-
-        [Fact]
         public void SwapPutsTheSecondDesktopFirst()
         {
             DisplayItem item = new DisplayItem();

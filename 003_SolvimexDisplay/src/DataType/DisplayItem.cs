@@ -101,35 +101,10 @@ namespace Solvimex.Display.DataType
             IsFavorite = other.IsFavorite;
         }
 
-        /// <summary>
-        /// Sets TopologyId from the paths: none or one internal panel is Single, one other
-        /// connector is Single_External, several on one source are Clone, otherwise Extend.
-        /// </summary>
+        /// <summary>Sets TopologyId from the paths, by the rule of DisplayDevice.CalcTopology.</summary>
         public static void CalculateTopologyId(ref DisplayItem item)
         {
-            Topology tid;
-            if (item.Count < 1)
-            {
-                tid = Topology.Single;
-            }
-            else if (item.Count == 1)
-            {
-                OutputTechnology t = item[0].OutputConnector;
-                tid = (t == OutputTechnology.INTERNAL || t == OutputTechnology.LVDS) ? Topology.Single : Topology.Single_External;
-            }
-            else
-            {
-                tid = Topology.Clone;
-                for (int i = 1; i < item.Count; i++)
-                {
-                    if (item[i].SourceID != item[i - 1].SourceID)
-                    {
-                        tid = Topology.Extend;
-                        break;
-                    }
-                }
-            }
-            item.TopologyId = tid;
+            item.TopologyId = Solvimex.Display.Control.DisplayDevice.CalcTopology(item);
         }
 
         public void Dispose()

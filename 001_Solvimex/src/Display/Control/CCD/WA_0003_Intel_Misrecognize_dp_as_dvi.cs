@@ -1,5 +1,5 @@
 using System;
-using Solvimex.Display.DataType;
+using Solvimex.Display.Type;
 using Solvimex.Display.WorkAround;
 
 namespace Solvimex.Display.Control.CCD

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Solvimex.Display.DataType;
+using Solvimex.Display.Type;
 using Solvimex.Display.WorkAround;
 
 namespace Solvimex.Display.Control.CCD
