@@ -19,14 +19,13 @@ namespace Solvimex.Display
     {
         private const string PrimaryWhenExtend = "?:PRIMARY_WHEN_EXTEND:";
 
-        private DisplayDevice device;
         private DisplayItem conversionMap;
         private DisplayItem current;
         private string[] generator;
 
+        /// <summary>The device is the callers' chain; the picks need only the conversion map and the current layout.</summary>
         public DisplayScripter(DisplayDevice device, DisplayItem conversionMap, DisplayItem current, string[] generator)
         {
-            this.device = device;
             this.conversionMap = conversionMap;
             this.current = current;
             this.generator = generator;
@@ -183,7 +182,6 @@ namespace Solvimex.Display
 
         public void Dispose()
         {
-            device = null;
             conversionMap = null;
             current = null;
             generator = null;

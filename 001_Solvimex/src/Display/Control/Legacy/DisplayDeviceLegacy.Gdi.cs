@@ -16,7 +16,6 @@ namespace Solvimex.Display.Control.Legacy
         private const uint DISPLAY_DEVICE_PRIMARY_DEVICE = 0x4;
         private const uint ENUM_CURRENT_SETTINGS = 0xFFFFFFFF;
         private const uint DM_POSITION = 0x20;
-        private const uint DM_BITSPERPEL = 0x40000;
         private const uint DM_PELSWIDTH = 0x80000;
         private const uint DM_PELSHEIGHT = 0x100000;
         private const uint DM_DISPLAYFREQUENCY = 0x400000;
