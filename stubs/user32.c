@@ -150,7 +150,8 @@ static int load(Machine *m)
         while (fgets(line, sizeof line, f)) {
             if (sscanf(line, "topology %u", &m->topology) == 1) continue;
             if (m->nactive < 16 && sscanf(line, "path %u %u %d %d %u %u %u %u %u", &a.source, &a.target, &a.x, &a.y,
-                                          &a.width, &a.height, &a.hz, &a.rotation, &a.scaling) == 9)
+                                          &a.width, &a.height, &a.hz, &a.rotation, &a.scaling) == 9
+                && find_target(m, a.target)) /* a target the description no longer has is unplugged */
                 m->active[m->nactive++] = a;
         }
         fclose(f);

@@ -47,6 +47,15 @@ namespace FnF5_2.Tests
                 string cur;
                 Assert.Equal(new[] { "internal", "conf" }, Keys(m, out cur));
             }
+            using (new Machine("target 1 internal 1 1366 768 60 4C2D 1001 Panel\ntarget 4 dp 1 2560 1440 60 10AC 3003 DPMon\ntarget 5 hd15 1 1024 768 60 22F0 4004 VGA\n"))
+            using (DisplayManager m = new DisplayManager())
+            {
+                string cur;
+                Assert.Equal(new[] { "internal", "clone", "external", "extend", "conf" }, Keys(m, out cur));
+                Assert.True(m.RestoreDisplayState("extend"));
+                Keys(m, out cur);
+                Assert.Equal("extend", cur);
+            }
         }
 
         [Fact]

@@ -406,7 +406,7 @@ namespace Solvimex.Display.Control.CCD
         /// <summary>
         /// The keys of the shown items that the adapter can show now: an item's paths are
         /// validated with SetDisplayConfig; an item without paths (the switch) depends on its
-        /// being shown alone.
+        /// being shown alone, and one without paths and generator on its topology.
         /// </summary>
         protected override DisplayErrorCode CallGetAvailableDisplays(QueryMultiPath queryMultiPath, ref List<string> keys)
         {
@@ -415,8 +415,9 @@ namespace Solvimex.Display.Control.CCD
             for (int i = 0; (item = queryMultiPath(i)) != null; i++)
             {
                 if (!item.IsShown) continue;
-                bool available = (item.Count == 0) ? item.TopologyId == Topology.Swap12
-                    : ApplyItem(item, SDC_VALIDATE) == DisplayErrorCode.Success;
+                bool available = (item.Count == 0 && item.TopologyId == Topology.Swap12)
+                    || ((item.Count > 0 || item.Generator == null || item.Generator.Length == 0)
+                        && ApplyItem(item, SDC_VALIDATE) == DisplayErrorCode.Success);
                 if (available) keys.Add(item.Key);
             }
             return DisplayErrorCode.Success;
