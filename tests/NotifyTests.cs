@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -111,6 +112,9 @@ namespace FnF5_2.Tests
             {
                 text = form.Text + "|" + form.Controls["message"].Text + "|" + form.Controls["click"].Text;
                 image = ((PictureBox)form.Controls["picture"]).Image != null;
+                Rectangle area = Screen.PrimaryScreen.WorkingArea;
+                Assert.True(area.Contains(form.Bounds));
+                Assert.Equal(new Point(area.Right, area.Bottom), new Point(form.Right, form.Bottom));
                 typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(form.Controls["click"], new object[] { EventArgs.Empty });
                 return form.IsDisposed ? "closed" : "open";

@@ -29,6 +29,8 @@ namespace TDUNotify
             this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
             this.ClientSize = new Size(360, 96);
             this.StartPosition = FormStartPosition.Manual;
+            Rectangle area = Screen.PrimaryScreen.WorkingArea;
+            this.Location = new Point(area.Right - this.Width, area.Bottom - this.Height);
             this.TopMost = true;
 
             this.picture.Name = "picture";
