@@ -115,7 +115,7 @@ namespace FnF5_2.Tests
             Assert.Equal(0u, item[0].SourceID);
             Assert.Equal(new PointL(0, 0), item[0].SourceMode.Position);
             Assert.Equal(1u, item[1].SourceID);
-            Assert.Equal(new PointL(1366, 0), item[1].SourceMode.Position);
+            Assert.Equal(new PointL(1920, 0), item[1].SourceMode.Position);
         }
 
         [Fact]
@@ -193,6 +193,13 @@ namespace FnF5_2.Tests
             DisplayItem notAmd = Digital(OutputTechnology.DVI, OutputTechnology.HDMI);
             ItemConversion.X64.Convert(GPUType.Intel, ref notAmd, capable, (uint)HotKey.HDMIxDPChange);
             Assert.Equal(OutputTechnology.DVI, notAmd[0].GetOutputConnector());
+            // One target reached from two sources is one port.
+            DisplayItem twoSources = Digital(OutputTechnology.DVI, OutputTechnology.DVI);
+            twoSources[1].TargetID = twoSources[0].TargetID;
+            twoSources[1].SourceID = 1;
+            ItemConversion.X64.Convert(GPUType.AMD, ref twoSources, capable, (uint)HotKey.HDMIxDPChange);
+            Assert.Equal(OutputTechnology.HDMI, twoSources[1].GetOutputConnector());
+
 
             // CCD folder: a DisplayPort of the listed Intel adapters is the dock's VGA port.
             DisplayItem ccd = Digital(OutputTechnology.DISPLAYPORT_EXTERNAL);

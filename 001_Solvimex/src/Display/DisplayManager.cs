@@ -1431,7 +1431,7 @@ namespace Solvimex.Display
             try
             {
                 curitem = this.displayDevice.GetCurrentDisplay();
-                if (curitem.Count < 0)
+                if (curitem.Count < 1)
                 {
                     return true;
                 }

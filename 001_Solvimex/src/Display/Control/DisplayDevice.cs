@@ -734,8 +734,8 @@ namespace Solvimex.Display.Control
             return _result;
         }
         /// <summary>
-        /// Unlike the other chains, this calls the next instance's own backend directly, so at most
-        /// two backends are consulted.
+        /// Like the other chains, NotSupport or RequireNext hands the request on to the rest of
+        /// the chain.
         /// </summary>
         private DisplayErrorCode ChainGetPreferredMode(DisplayPathInfo path, ref TargetModeInfo mode)
         {
@@ -745,7 +745,7 @@ namespace Solvimex.Display.Control
 
                 if (nextInstance != null)
                 {
-                    _result = nextInstance.CallGetPreferredMode(path, ref mode);
+                    _result = nextInstance.ChainGetPreferredMode(path, ref mode);
                 }
             }
             return _result;
@@ -1082,10 +1082,9 @@ namespace Solvimex.Display.Control
                 _pa.SourceMode = _modea;
 
       
-                // The second desktop starts at x equal to the first desktop's width, using the
-                // value taken before reassignment. For example, 1366x768 plus 1920x1080 gives x =
-                // 1366.
-                SourceModeInfo _modeb = new SourceModeInfo(_pb.SourceMode.Width, _pb.SourceMode.Height, _pb.SourceMode.PixelFormat, new PointL((int)_pb.SourceMode.Width, 0));
+                // The second desktop starts at x equal to the first desktop's width. For example,
+                // 1366x768 first and 1920x1080 second gives x = 1366.
+                SourceModeInfo _modeb = new SourceModeInfo(_pb.SourceMode.Width, _pb.SourceMode.Height, _pb.SourceMode.PixelFormat, new PointL((int)_pa.SourceMode.Width, 0));
                 _pb.SourceMode = _modeb;
 
                 item[0] = _pa;

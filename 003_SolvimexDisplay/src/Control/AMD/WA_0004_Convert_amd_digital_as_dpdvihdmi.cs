@@ -23,7 +23,7 @@ namespace Solvimex.Display.Control.AMD
 			&& ((capableflag & (uint)Solvimex.Display.DataType.HotKey.DPxHDMIChange) == 0x00)) {
 				return;
 			}
-			// Sorted by TargetID, so Values[0] is the lowest. Add throws on duplicate TargetIDs.
+			// Sorted by TargetID, so Values[0] is the lowest. A repeated TargetID keeps its last path.
 			System.Collections.Generic.SortedList<uint,int>	wkList	= new System.Collections.Generic.SortedList<uint , int>();
 			for(int ix = 0; ix < item.Count; ix++) {
 				Solvimex.Display.DataType.DisplayPathInfo	wkx	= item[ix];
@@ -34,7 +34,7 @@ namespace Solvimex.Display.Control.AMD
 				case OutputTechnology.DVI:
 				case OutputTechnology.HDMI:
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
-					wkList.Add(wkx.TargetID , ix);
+					wkList[wkx.TargetID] = ix;
 					break;
 				default:
 					break;

@@ -24,8 +24,8 @@ namespace Solvimex.Display.Control.CCD
 			&& ((capableflag & (uint)Solvimex.Display.DataType.HotKey.DPxHDMIChange) == 0x00)) {
 				return;
 			}
-			// Keyed by TargetID, so Values[0] is the path with the lowest TargetID. Add throws if
-			// two available paths share a TargetID.
+			// Keyed by TargetID, so Values[0] is the path with the lowest TargetID. Two available
+			// paths that share a TargetID count once, with the last of them.
 			System.Collections.Generic.SortedList<uint,int>	wkList	= new System.Collections.Generic.SortedList<uint , int>();
 			for(int ix = 0; ix < item.Count; ix++) {
 				Solvimex.Display.DataType.DisplayPathInfo	wkx	= item[ix];
@@ -41,7 +41,7 @@ namespace Solvimex.Display.Control.CCD
 				case OutputTechnology.DVI:
 				case OutputTechnology.HDMI:
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
-					wkList.Add(wkx.TargetID , ix);
+					wkList[wkx.TargetID] = ix;
 					break;
 				default:
 					break;

@@ -22,8 +22,8 @@ namespace Solvimex.Display.Control.CCD
 			&& ((capableflag & (uint)Solvimex.Display.DataType.HotKey.DPxHDMIChange) == 0x00)) {
 				return;
 			}
-			// Keyed by TargetID, so the last value is the highest. Add throws on duplicate
-			// TargetIDs.
+			// Keyed by TargetID, so the last value is the highest. A repeated TargetID
+			// keeps its last path.
 			System.Collections.Generic.SortedList<uint,int>	wkList	= new System.Collections.Generic.SortedList<uint , int>();
 			for(int ix = 0; ix < item.Count; ix++) {
 				Solvimex.Display.DataType.DisplayPathInfo	wkx	= item[ix];
@@ -38,7 +38,7 @@ namespace Solvimex.Display.Control.CCD
 				case OutputTechnology.DVI:
 				case OutputTechnology.HDMI:
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
-					wkList.Add(wkx.TargetID , ix);
+					wkList[wkx.TargetID] = ix;
 					break;
 				default:
 					break;

@@ -36,7 +36,7 @@ namespace Solvimex.Display.Control.Intel
 				case OutputTechnology.HDMI:
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
 					// Sorted by TargetID. Slot i of wkConnector maps to the i-th lowest TargetID.
-					wkList.Add(wkx.TargetID , ix);
+					wkList[wkx.TargetID] = ix;
 					break;
 				default:
 					break;

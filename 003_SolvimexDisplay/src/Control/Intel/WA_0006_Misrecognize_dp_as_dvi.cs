@@ -33,7 +33,7 @@ namespace Solvimex.Display.Control.Intel
 			if(wkDPcounter <= 0x00) {
 				return;
 			}
-			// Sorted by TargetID, so Values[0] is the lowest. Add throws on duplicate TargetIDs.
+			// Sorted by TargetID, so Values[0] is the lowest. A repeated TargetID keeps its last path.
 			System.Collections.Generic.SortedList<uint , int>	wkDVIList	= new System.Collections.Generic.SortedList<uint , int>();
 			System.Collections.Generic.List<int>				wkDPList	= new System.Collections.Generic.List<int>();
 			for(int ixx = 0; ixx < item.Count; ixx++) {
@@ -45,7 +45,7 @@ namespace Solvimex.Display.Control.Intel
 				switch ( wkCN )
 				{
 				case OutputTechnology.DVI:
-					wkDVIList.Add(wkpath.TargetID , ixx);
+					wkDVIList[wkpath.TargetID] = ixx;
 					break;
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
 					wkDPList.Add(ixx);

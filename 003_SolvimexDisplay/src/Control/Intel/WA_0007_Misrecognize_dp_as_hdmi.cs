@@ -32,7 +32,7 @@ namespace Solvimex.Display.Control.Intel
 			if(wkDPcounter <= 0x00) {
 				return;
 			}
-			// Keyed by TargetID. Add throws if two available HDMI paths share one.
+			// Keyed by TargetID. Two available HDMI paths that share one count once.
 			System.Collections.Generic.SortedList<uint , int>	wkHDMIList	= new System.Collections.Generic.SortedList<uint , int>();
 			System.Collections.Generic.List<int>				wkDPList	= new System.Collections.Generic.List<int>();
 			for(int ixx = 0; ixx < item.Count; ixx++) {
@@ -44,7 +44,7 @@ namespace Solvimex.Display.Control.Intel
 				switch ( wkCN )
 				{
 				case OutputTechnology.HDMI:
-					wkHDMIList.Add(wkpath.TargetID , ixx);
+					wkHDMIList[wkpath.TargetID] = ixx;
 					break;
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
 					wkDPList.Add(ixx);

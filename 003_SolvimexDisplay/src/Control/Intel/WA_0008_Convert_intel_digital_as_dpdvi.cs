@@ -19,7 +19,7 @@ namespace Solvimex.Display.Control.Intel
 			|| (capableflag & (uint)Solvimex.Display.DataType.HotKey.DVIMode) == 0x00) {
 				return;
 			}
-			// Keyed by TargetID. Add throws on duplicate TargetIDs.
+			// Keyed by TargetID. A repeated TargetID keeps its last path.
 			System.Collections.Generic.SortedList<uint,int>	wkList	= new System.Collections.Generic.SortedList<uint , int>();
 			for(int ix = 0; ix < item.Count; ix++) {
 				Solvimex.Display.DataType.DisplayPathInfo	wkx	= item[ix];
@@ -30,7 +30,7 @@ namespace Solvimex.Display.Control.Intel
 				case OutputTechnology.DVI:
 				case OutputTechnology.HDMI:
 				case OutputTechnology.DISPLAYPORT_EXTERNAL:
-					wkList.Add(wkx.TargetID , ix);
+					wkList[wkx.TargetID] = ix;
 					break;
 				default:
 					break;

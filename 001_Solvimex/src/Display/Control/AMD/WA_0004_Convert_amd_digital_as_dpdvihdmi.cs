@@ -54,7 +54,7 @@ namespace Solvimex.Display.Control.AMD
                     if (tech1 <= OutputTechnology.HDMI ||
                         tech1 == OutputTechnology.DISPLAYPORT_EXTERNAL)
                     {
-                        indexes.Add(info.TargetID, i);
+                        indexes[info.TargetID] = i;
                     }
                 }
             }

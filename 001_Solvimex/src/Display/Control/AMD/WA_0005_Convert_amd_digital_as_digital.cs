@@ -36,7 +36,7 @@ namespace Solvimex.Display.Control.AMD
             {
                 OutputTechnology[] technologies = null;
                 // Sorted by TargetID so slot 0 and slot 1 follow TargetID order; a duplicate
-                // TargetID makes Add throw.
+                // TargetID keeps its last path.
                 SortedList<uint, int> indexes = new SortedList<uint, int>();
 
                 // 対象となるDVI/HDMI機器一式を把握する
@@ -54,7 +54,7 @@ namespace Solvimex.Display.Control.AMD
                         if (tech1 <= OutputTechnology.HDMI ||
                             tech1 == OutputTechnology.DISPLAYPORT_EXTERNAL)
                         {
-                            indexes.Add(info.TargetID, i);
+                            indexes[info.TargetID] = i;
                         }
                     }
                 }

@@ -62,13 +62,13 @@ namespace Solvimex.Display.Control.CCD
                 }
                 else if (tech <= OutputTechnology.HDMI)
                 {
-                    // SortedList.Add throws if the same TargetID appears twice among the
-                    // candidates.
-                    list.Add(path.TargetID, cnt);
+                    // A TargetID that appears twice among the candidates is kept once, with its
+                    // last path.
+                    list[path.TargetID] = cnt;
                 }
                 else if (tech == OutputTechnology.DISPLAYPORT_EXTERNAL)
                 {
-                    list.Add(path.TargetID, cnt);
+                    list[path.TargetID] = cnt;
                 }
             }
             // リストが空欄であります。なので、続けることはできません。

@@ -57,11 +57,11 @@ namespace Solvimex.Display.Control.CCD
                 }
                 else if (tech <= OutputTechnology.HDMI)
                 {
-                    list.Add(path.TargetID, cnt);
+                    list[path.TargetID] = cnt;
                 }
                 else if (tech == OutputTechnology.DISPLAYPORT_EXTERNAL)
                 {
-                    list.Add(path.TargetID, cnt);
+                    list[path.TargetID] = cnt;
                 }
             }
             // リストが空欄であります。なので、続けることはできません。

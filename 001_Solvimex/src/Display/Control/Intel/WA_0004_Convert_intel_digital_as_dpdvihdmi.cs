@@ -39,7 +39,7 @@ namespace Solvimex.Display.Control.Intel
 
             OutputTechnology[] technologies = null;
             // Keyed by TargetID, so slot i of technologies maps to the i-th lowest TargetID; a
-            // duplicate TargetID makes Add throw.
+            // duplicate TargetID keeps its last path.
             SortedList<uint, int> indexes = new SortedList<uint, int>();
             bool PrimaryShiftForDualMonitor = false;
             bool isInitialized = false;
@@ -61,7 +61,7 @@ namespace Solvimex.Display.Control.Intel
                     if (tech1 <= OutputTechnology.HDMI ||
                         tech1 == OutputTechnology.DISPLAYPORT_EXTERNAL)
                     {
-                        indexes.Add(info.TargetID, i);
+                        indexes[info.TargetID] = i;
                     }
                 }
             }

@@ -65,7 +65,7 @@ namespace Solvimex.Display.Control.Intel
 
                 if (tech == OutputTechnology.DVI) // *Show* OutputTechnology.DVI
                 {
-                    list.Add(wPHead.TargetID, i);
+                    list[wPHead.TargetID] = i;
                 }
                 // *Show* OutputTechnology.*_EXT
                 else if (tech == OutputTechnology.DISPLAYPORT_EXTERNAL)

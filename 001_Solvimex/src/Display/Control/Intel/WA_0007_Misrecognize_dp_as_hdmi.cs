@@ -63,7 +63,7 @@ namespace Solvimex.Display.Control.Intel
                 // *Show* OutputTechnology.HDMI
                 if (tech == OutputTechnology.HDMI)
                 {
-                    list.Add(wPHead.TargetID, i);
+                    list[wPHead.TargetID] = i;
                 }
                 // *Show* OutputTechnology.*_EXT
                 else if (tech == OutputTechnology.DISPLAYPORT_EXTERNAL)

@@ -52,8 +52,8 @@ namespace Solvimex.Display.Control.Intel
                     if (tech1 <= OutputTechnology.HDMI ||
                         tech1 == OutputTechnology.DISPLAYPORT_EXTERNAL)
                     {
-                        // A repeated TargetID would make SortedList.Add throw.
-                        indexes.Add(info.TargetID, i);
+                        // A repeated TargetID keeps its last path.
+                        indexes[info.TargetID] = i;
                     }
                 }
             }

@@ -391,6 +391,7 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 		public virtual bool DeleteItem(String key)
 		{
 			RegistryKey keyRoot = null;
+			RegistryKey keyItem = null;
 			bool b;
 			//	Open
 			if (	(key == null) ||
@@ -402,8 +403,9 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 			{
 				keyRoot = Registry.CurrentUser.OpenSubKey(rootKeyName, true);
 				if ((keyRoot != null) &&
-					 (keyRoot.OpenSubKey(key, true) != null))
+					 ((keyItem = keyRoot.OpenSubKey(key, true)) != null))
 				{
+					keyItem.Close();
 					keyRoot.DeleteSubKeyTree(key);
 					//	Close!
 					keyRoot.Close();
