@@ -94,12 +94,14 @@ namespace FnF5_2.Tests
         [Fact]
         public void VersionsFromTheSCTTableAndWithoutIt()
         {
-            using (new Machine("text F0100 SCT\nmem 1E0120 2 5\nmem 1E011E 4 1\n"))
+            using (new Machine("text F0100 SCT\nmem 1E0120 2 5\nmem 1E011E 4 1\nmem 1E010A 9 21 43\n"))
             using (BIOSHandler h = new BIOSHandler())
             {
                 Assert.Equal("v2.05", h.GetECVersion());
                 Assert.Equal("v4.01", h.GetPSCVersion());
                 Assert.Null(h.GetKBCVersion());
+                Assert.Equal(9, h.GetLegacyMachineID1());
+                Assert.Equal(0x4321, h.GetLegacyMachineID2());
             }
             using (new Machine("ec 0 2\n"))
             using (BIOSHandler h = new BIOSHandler())
@@ -118,11 +120,12 @@ namespace FnF5_2.Tests
                 Assert.Equal("v1.05", h.GetPSCVersionByI2C());
                 Assert.Equal(0x33, h.ReadECConfig(ECConfigType.EC1_1, 0x81));
             }
-            using (new Machine("ec 80 80\n"))
+            using (new Machine("ec 80 80\nec 81 33\n"))
             using (BIOSHandler h = new BIOSHandler())
             {
                 Exception e = Assert.Throws<Exception>(() => h.GetPSCVersionByI2C());
                 Assert.Contains("is not 92h", e.Message);
+                Assert.Equal(0x33, h.ReadECConfig(ECConfigType.EC1_1, 0x81));
             }
             using (new Machine("ec 80 0\n"))
             using (BIOSHandler h = new BIOSHandler())

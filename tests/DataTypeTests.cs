@@ -58,6 +58,22 @@ namespace FnF5_2.Tests
             Assert.True(path.TargetDevice == back.TargetDevice);
             Assert.Equal(@"\\?\DISPLAY#A", back.TargetDevice.MonitorDevicePath);
             Assert.Equal(OutputTechnology.HDMI, back.TargetDevice.OutputType);
+
+            back.SourceMode.Height = 1200;
+            Assert.False(path.SourceMode == back.SourceMode);
+            back.TargetMode.IsUseGamma3DTable = !path.TargetMode.IsUseGamma3DTable;
+            Assert.False(path.TargetMode == back.TargetMode);
+        }
+
+        [Fact]
+        public void AnEmptyElementIsReadPast()
+        {
+            XmlReader r = XmlReader.Create(new StringReader("<r><PointL /><Luid /><Next /></r>"));
+            r.Read();
+            r.Read();
+            new XmlSerializer(typeof(PointL)).Deserialize(r);
+            new XmlSerializer(typeof(Luid)).Deserialize(r);
+            Assert.Equal("Next", r.Name);
         }
 
         public class Saved : ValueSerializable<Saved>
@@ -156,6 +172,15 @@ namespace FnF5_2.Tests
             Assert.Equal(0, brightness);
             Assert.Equal(50, contrast);
             Assert.False(GammaRampUInt16.CalcFromGammaRamp(new ushort[0], 100, 50, out gamma, out brightness, out contrast));
+
+            ushort[] linear = GammaRampUInt16.GetGammaRamp(ColorData.FromColorParam(ColorParam.Gamma),
+                ColorData.FromColorParam(ColorParam.Brightness), ColorData.FromColorParam(ColorParam.Contrast), 1024);
+            Assert.Equal(new ushort[] { 0, 32800, 65535 }, new[] { linear[0], linear[512], linear[1023] });
+
+            ushort[] darker = GammaRampUInt16.GetGammaRamp(new ColorData(2.2, ColorData.FromColorParam(ColorParam.Gamma)),
+                new ColorData(-10, ColorData.FromColorParam(ColorParam.Brightness)), ColorData.FromColorParam(ColorParam.Contrast), 1024);
+            Assert.True(GammaRampUInt16.CalcFromGammaRamp(darker, 100, 50, out gamma, out brightness, out contrast));
+            Assert.Equal(-10, brightness);
         }
 
         [Fact]

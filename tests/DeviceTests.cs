@@ -166,6 +166,21 @@ namespace FnF5_2.Tests
             Assert.Equal("Panel A", name.MonitorFriendlyDeviceName);
         }
 
+        [Fact]
+        public void IndexingOrderKeepsEachAdapterInConnectorOrder()
+        {
+            DisplayItem item = new DisplayItem();
+            OutputTechnology[] connectors = { OutputTechnology.HDMI, OutputTechnology.INTERNAL, OutputTechnology.DVI, OutputTechnology.HDMI, OutputTechnology.INTERNAL };
+            for (int i = 0; i < connectors.Length; i++)
+            {
+                DisplayPathInfo p = NewPath(connectors[i], 0, (uint)i);
+                p.AdapterDevicePath = (i % 2 == 0) ? "A" : "B";
+                item.Add(p);
+            }
+            item.Sort(new DisplayPathInfoComparer(false));
+            Assert.Equal("A4,A2,A0,B1,B3", string.Join(",", System.Linq.Enumerable.Select(item, p => p.AdapterDevicePath + p.TargetID)));
+        }
+
         static DisplayItem Digital(params OutputTechnology[] connectors)
         {
             DisplayItem item = new DisplayItem();
@@ -200,6 +215,10 @@ namespace FnF5_2.Tests
             ItemConversion.X64.Convert(GPUType.AMD, ref twoSources, capable, (uint)HotKey.HDMIxDPChange);
             Assert.Equal(OutputTechnology.HDMI, twoSources[1].GetOutputConnector());
 
+            // CCD folder, Intel: with DVIMode alone the HDMI port is the DVI one.
+            DisplayItem dviMode = Digital(OutputTechnology.HDMI);
+            Solvimex.Display.Control.CCD.WA_0003_Intel_Misrecognize_dp_as_dvi.Converter(GPUType.Intel, ref dviMode, 0, (uint)HotKey.DVIMode);
+            Assert.Equal(OutputTechnology.DVI, dviMode[0].GetOutputConnector());
 
             // CCD folder: a DisplayPort of the listed Intel adapters is the dock's VGA port.
             DisplayItem ccd = Digital(OutputTechnology.DISPLAYPORT_EXTERNAL);

@@ -51,11 +51,10 @@ namespace Solvimex.Display.Color
 					for (int i = 0; i < ramp.Length; i++)
 					{
 						double p = brightness.Value * (double)65535;
-						// (i << 8 | i) repeats the index in the high and low byte, so 255 becomes
-						// 0xFFFF. This stretches an 8-bit index over the 16-bit range, and indexes
-						// above 255 set extra high bits. Brightness adds an offset of
-						// Value/Max*65535.
-						ramp[i] = calcRampValue(contrast.Value / contrast.Default, (UInt32)(i << 8 | i), p / brightness.Max);
+						// The index is stretched over the 16-bit range: entry i is
+						// i * 65535 / (size - 1), so the last entry is 0xFFFF (for 256 entries,
+						// i * 257). Brightness adds an offset of Value/Max*65535.
+						ramp[i] = calcRampValue(contrast.Value / contrast.Default, (double)i * 65535 / (ramp.Length - 1), p / brightness.Max);
 					}
 				}
 				else
@@ -99,14 +98,15 @@ namespace Solvimex.Display.Color
 				{
 					UInt16 begin = ramp[0];
 					if (begin == 0) { ramp[0] = 0; }
-					else if (begin > 0) { brightness = (double)begin; }
+					if (begin > 0) { brightness = (double)begin; }
 					else
 					{
 						UInt16 end = ramp[rampend - 1];
 						if (end < 65535) { brightness = (double)end - (double)65535; }
 					}
 
-					// Converts the first ramp entry into a percentage of 65535. For example, 6554
+					// Converts the offset (the first entry, or for a ramp starting at 0 the last
+					// entry's distance below 65535) into a percentage of 65535. For example, 6554
 					// gives 10.
 					brightness = brightness * 100 / 65535;
 					tg = 0.0;

@@ -99,9 +99,9 @@ namespace Solvimex.Display.Control {
       return ;
     }
     public virtual int Compare(Solvimex.Display.DataType.DisplayPathInfo x, Solvimex.Display.DataType.DisplayPathInfo y) {
-      // Paths on different adapters compare as equal, so their relative order comes from the sort
-      // algorithm, not from this comparer.
-      if (x.AdapterDevicePath != y.AdapterDevicePath) return 0;
+      // Paths on different adapters sort by adapter path, so the paths of one adapter stay
+      // together, in the order below.
+      if (x.AdapterDevicePath != y.AdapterDevicePath) return string.CompareOrdinal(x.AdapterDevicePath, y.AdapterDevicePath);
       int xv = 0, yv = 0;
       xv = DisplayPathInfoComparer.OutputOrder(x.GetOutputConnector());
       yv = DisplayPathInfoComparer.OutputOrder(y.GetOutputConnector());
@@ -165,7 +165,7 @@ namespace Solvimex.Display.Control {
     }
 
     public virtual int Compare(Solvimex.Display.DataType.DisplayPathInfo x, Solvimex.Display.DataType.DisplayPathInfo y) {
-      if (x.AdapterDevicePath != y.AdapterDevicePath) return 0;
+      if (x.AdapterDevicePath != y.AdapterDevicePath) return string.CompareOrdinal(x.AdapterDevicePath, y.AdapterDevicePath);
       int xv = 0, yv = 0;
       // For clone ordering, ascending SourceID comes first, before the connector type is
       // considered.
@@ -214,7 +214,7 @@ namespace Solvimex.Display.Control {
     }
 
     public virtual int Compare(Solvimex.Display.DataType.DisplayPathInfo x, Solvimex.Display.DataType.DisplayPathInfo y) {
-      if (x.AdapterDevicePath != y.AdapterDevicePath) return 0;
+      if (x.AdapterDevicePath != y.AdapterDevicePath) return string.CompareOrdinal(x.AdapterDevicePath, y.AdapterDevicePath);
       // Orders by TargetID alone, ascending or descending as set in the constructor. Equal IDs
       // compare as 0.
       if (x.TargetID < y.TargetID) {

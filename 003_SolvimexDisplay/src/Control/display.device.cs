@@ -467,10 +467,10 @@ namespace Solvimex.Display.Control
 					item.IsSourceResolution = false;
 				}
 
-				// The primary is forced to (0,0) and the secondary is placed on the x axis. Width,
-				// height and pixel format are kept.
+				// The primary is forced to (0,0) and the secondary is placed on the x axis right of
+				// it. Width, height and pixel format are kept.
 				primary.SourceMode = new SourceModeInfo(primary.SourceMode.Width, primary.SourceMode.Height, primary.SourceMode.PixelFormat, new PointL(0, 0));
-				secondary.SourceMode = new SourceModeInfo(secondary.SourceMode.Width, secondary.SourceMode.Height, secondary.SourceMode.PixelFormat, new PointL((int)secondary.SourceMode.Width, 0));
+				secondary.SourceMode = new SourceModeInfo(secondary.SourceMode.Width, secondary.SourceMode.Height, secondary.SourceMode.PixelFormat, new PointL((int)primary.SourceMode.Width, 0));
 				item[0] = primary;
 				item[1] = secondary;
 			}
@@ -625,7 +625,7 @@ namespace Solvimex.Display.Control
 			{
 				DisplayDeviceBase tmp = (DisplayDeviceBase)this.nextInstance;
 				if (tmp != null)
-					err = tmp.CallGetPreferredMode(path, ref mode);
+					err = tmp.ChainGetPreferredMode(path, ref mode);
 			}
 
 			return err;
@@ -725,7 +725,7 @@ namespace Solvimex.Display.Control
 			{
 				DisplayDeviceBase tmp = (DisplayDeviceBase)this.nextInstance;
 				if (tmp != null)
-					err = tmp.CallIsSupportedGammaRamp3D(ref issupported);
+					err = tmp.ChainIsSupportedGammaRamp3D(ref issupported);
 			}
 			return err;
 		}
@@ -1143,7 +1143,7 @@ namespace Solvimex.Display.Control
 					}
 				}
 			}
-			catch (Exception) { }
+			catch (Exception) { RET = null; }
 
 			return (IDisplayDevice)RET;
 		}

@@ -376,10 +376,14 @@ namespace Solvimex.Display.DataType {
     					return false;
     			}
 
-                // The 1-D gamma flag is compared by itself, before the table contents, so two
-                // modes with identical tables still differ when only one of them has the table
-                // switched on.
+                // The 1-D and 3-D gamma flags are compared by themselves, before the table
+                // contents, so two modes with identical tables still differ when only one of them
+                // has a table switched on.
                 if (this.IsUseGammaTable != other.IsUseGammaTable)
+                {
+                    return false;
+                }
+                if (this.isUseGamma3DTable != other.isUseGamma3DTable)
                 {
                     return false;
                 }
@@ -646,6 +650,7 @@ namespace Solvimex.Display.DataType {
                 // Read End
                 reader.ReadEndElement();
             }
+            else { reader.Read(); }
         }
 
 
@@ -1346,6 +1351,7 @@ namespace Solvimex.Display.DataType
                 // Read End
                 reader.ReadEndElement();
             }
+            else { reader.Read(); }
         }
         
         /// <summary>

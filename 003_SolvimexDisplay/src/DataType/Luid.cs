@@ -75,7 +75,7 @@ namespace Solvimex.Display.DataType
         public void ReadXml(XmlReader reader)
         {
             // An empty element leaves both parts unchanged, which for a fresh struct means 0,0.
-            if (reader.IsEmptyElement) return;
+            if (reader.IsEmptyElement) { reader.Read(); return; }
             if (!reader.Read()) throw new XmlException("Error in Deserialization");
             XmlSerializer sz = new XmlSerializer(typeof(uint));
             // High must be read before Low to match the order WriteXml writes them.

@@ -69,7 +69,7 @@ namespace Solvimex.Display.DataType
 		public void ReadXml(XmlReader reader)
 		{
 			// An empty element leaves both coordinates at 0, or at the values they already had.
-			if (reader.IsEmptyElement)return;
+			if (reader.IsEmptyElement) { reader.Read(); return; }
 
 			XmlSerializer valueSerializer =
 				new XmlSerializer(typeof(int));

@@ -182,7 +182,7 @@ namespace Solvimex.Display.DataType
         public void ReadXml(XmlReader reader)
         {
             // An empty element leaves the fraction unchanged, which for a fresh struct means 0/0.
-            if (reader.IsEmptyElement) return;
+            if (reader.IsEmptyElement) { reader.Read(); return; }
             if (!reader.Read()) throw new XmlException("Error in Deserialization");
             XmlSerializer sz = new XmlSerializer(typeof(uint));
             _numerator = ValueSerializeTool<UInt32>.Deserialize(reader, "Numerator", sz);

@@ -119,19 +119,19 @@ namespace Solvimex.Display.DataType
             writer.WriteStartElement("Top");
             sz.Serialize(writer, _top);
             writer.WriteEndElement();
-            // Width and Height are saved in place of Right and Bottom, and ReadXml rebuilds the
-            // edges from them.
+            // Width and Height are saved in place of Right and Bottom, signed so that an edge left
+            // of or above its opposite one comes back there, and ReadXml rebuilds the edges.
             writer.WriteStartElement("Width");
-            sz.Serialize(writer, _width);
+            sz.Serialize(writer, _right - _left);
             writer.WriteEndElement();
             writer.WriteStartElement("Height");
-            sz.Serialize(writer, _height);
+            sz.Serialize(writer, _bottom - _top);
             writer.WriteEndElement();
         }
 
         public void ReadXml(XmlReader reader)
         {
-            if (reader.IsEmptyElement) return;
+            if (reader.IsEmptyElement) { reader.Read(); return; }
             if (!reader.Read()) throw new XmlException("Error in Deserialization");
             XmlSerializer sz = new XmlSerializer(typeof(int));
             _left = ValueSerializeTool<int>.Deserialize(reader, "Left", sz);

@@ -99,7 +99,7 @@ namespace Solvimex.Display.DataType
         {
             // An empty element leaves both lengths unchanged, which for a fresh struct means 0 by
             // 0.
-            if (reader.IsEmptyElement) return;
+            if (reader.IsEmptyElement) { reader.Read(); return; }
             // Steps past the start tag so the reader sits on the first child element.
             if (!reader.Read()) throw new XmlException("Error in Deserialization");
             XmlSerializer sz = new XmlSerializer(typeof(uint));

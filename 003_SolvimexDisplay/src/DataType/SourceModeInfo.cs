@@ -161,9 +161,9 @@ namespace Solvimex.Display.DataType
         {
             // This == goes to the overloaded operator, which handles null before calling Equals.
             if (other == null) return false;
-            // Height is not part of this comparison.
             if (
                 this.width == other.width &&
+                this.height == other.height &&
                 this.pixelFormat == other.pixelFormat &&
               this.position == other.position &&
               this.grid == other.grid
@@ -229,7 +229,7 @@ namespace Solvimex.Display.DataType
         virtual public void ReadXml(XmlReader reader)
         {
             // An empty element leaves every field at its constructor value.
-            if (reader.IsEmptyElement) return;
+            if (reader.IsEmptyElement) { reader.Read(); return; }
             if (!reader.Read()) throw new XmlException("Error in Deserialization");
 
             XmlSerializer sz2;

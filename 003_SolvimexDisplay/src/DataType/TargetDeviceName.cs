@@ -246,7 +246,7 @@ namespace Solvimex.Display.DataType
         virtual public void ReadXml(XmlReader reader)
         {
             // An empty element leaves all fields unchanged.
-            if (reader.IsEmptyElement) return;
+            if (reader.IsEmptyElement) { reader.Read(); return; }
             if (!reader.Read()) throw new XmlException("Error in Deserialization");
 
             XmlSerializer sz; 

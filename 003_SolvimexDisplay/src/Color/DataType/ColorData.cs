@@ -229,6 +229,12 @@ namespace Solvimex.Display.Color.DataType
                 return false;
             return true;
         }
+
+        /// <summary>Built from the same fields as Equals, so equal instances hash alike.</summary>
+        public override int GetHashCode()
+        {
+            return _value.GetHashCode() ^ _default.GetHashCode() ^ _min.GetHashCode() ^ _max.GetHashCode() ^ _step.GetHashCode();
+        }
         #endregion
         #region ResetToDefault
         /// <summary>
@@ -286,6 +292,7 @@ namespace Solvimex.Display.Color.DataType
                 _step = ValueSerializeTool<System.Double>.Deserialize(reader, "Step", serializer);
                 reader.ReadEndElement();
             }
+            else { reader.Read(); }
         }
 
         public virtual XmlSchema GetSchema()

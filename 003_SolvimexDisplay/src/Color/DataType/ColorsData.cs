@@ -413,7 +413,7 @@ namespace Solvimex.Display.Color.DataType
 		public virtual void ReadXml(XmlReader reader)
 		{
 			// An empty element leaves every field as it was.
-			if (reader.IsEmptyElement)return;
+			if (reader.IsEmptyElement) { reader.Read(); return; }
 			{
 				XmlSerializer valueSerializer1 =
 					new XmlSerializer(typeof(GammaData));

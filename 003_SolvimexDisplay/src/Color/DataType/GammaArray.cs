@@ -191,6 +191,7 @@ namespace Solvimex.Display.Color.DataType
                 // Consumes the wrapper's end tag so the parent reader continues after this object.
                 reader.ReadEndElement();
             }
+            else { reader.Read(); }
         }
 
         public virtual XmlSchema GetSchema()

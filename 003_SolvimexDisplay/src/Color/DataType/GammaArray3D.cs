@@ -219,6 +219,7 @@ namespace Solvimex.Display.Color.DataType
                 _LUT = ValueSerializeTool<byte[]>.Deserialize(reader, "LUT", serializer);
                 reader.ReadEndElement();
             }
+            else { reader.Read(); }
         }
 
         public virtual XmlSchema GetSchema()

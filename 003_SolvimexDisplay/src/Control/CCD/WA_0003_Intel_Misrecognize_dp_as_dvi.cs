@@ -94,21 +94,21 @@ namespace Solvimex.Display.Control.CCD
 						}
 					}
 				}
-				// The relabel loop sits inside the DVIxDpChange block. A path found by the
-				// DVIMode-only search is never relabelled unless DVIxDpChange is also set.
-				if((wkHdmiTargetId != 0xffffffff)
-				|| (wkAtTargetId != 0xffffffff)) {
-					for(int ix = 0; ix < item.Count; ix++) {
-						if(item[ix].TargetID == wkHdmiTargetId) {
-							item[ix].OutputConnectorAlias	= OutputTechnology.DVI;
-							item[ix].IsUseOutputConnectorAlias	= true;
-						}
-						// If one TargetID were chosen for both relabels, DP is written last and
-						// wins.
-						if(item[ix].TargetID == wkAtTargetId) {
-							item[ix].OutputConnectorAlias	= OutputTechnology.DISPLAYPORT_EXTERNAL;
-							item[ix].IsUseOutputConnectorAlias	= true;
-						}
+			}
+			// The relabel loop runs for both flags: a path found by the DVIMode-only search is
+			// relabelled even when DVIxDpChange is clear.
+			if((wkHdmiTargetId != 0xffffffff)
+			|| (wkAtTargetId != 0xffffffff)) {
+				for(int ix = 0; ix < item.Count; ix++) {
+					if(item[ix].TargetID == wkHdmiTargetId) {
+						item[ix].OutputConnectorAlias	= OutputTechnology.DVI;
+						item[ix].IsUseOutputConnectorAlias	= true;
+					}
+					// If one TargetID were chosen for both relabels, DP is written last and
+					// wins.
+					if(item[ix].TargetID == wkAtTargetId) {
+						item[ix].OutputConnectorAlias	= OutputTechnology.DISPLAYPORT_EXTERNAL;
+						item[ix].IsUseOutputConnectorAlias	= true;
 					}
 				}
 			}

@@ -236,7 +236,7 @@ namespace Solvimex.BIOS {
       // $BID is tried before SCT. On both of these paths a full 16-bit value is read.
       if (bidAddress > 0) { return this.memoryValue2UInt16(bidAddress + 5); }
       uint sctAddress = getSignatureBaseAddress("SCT");
-      if (sctAddress > 0) { return this.memoryValue2UInt16(sctAddress + 0x0B); }
+      if (sctAddress > 0) { return this.memoryValue2UInt16(sctAddress + 0xF000B); }
       // どちらも無い場合
       return this.memoryValue2UInt16(0xFFFFFFFA);
     }
@@ -368,10 +368,11 @@ namespace Solvimex.BIOS {
     /// 電源盤のソフトウェアバージョンをI2C経由で直接取得する
     /// </summary>
     public string GetPSCVersionByI2C() {
+      byte backup = 0;
+      bool isBackedUp = false;
       try {
         // EC Config の 0x80(ONBOARD_I2C_2_CONTROL)bit7 が 0 だと何らかのエラーを含んでいるので
         // 取得しない（例外発生）
-        byte backup;
         // A bus whose ready bit (bit 7) is clear is not used at all, and nothing has been written
         // to the EC yet at this point.
         byte status = this.ReadECConfig(ECConfigType.EC1_1, 0x80);
@@ -381,6 +382,7 @@ namespace Solvimex.BIOS {
 
         // 0x81 の値をバックアップしておく
         backup = this.ReadECConfig(ECConfigType.EC1_1, 0x81);
+        isBackedUp = true;
 
         // I2Cの設定値を以下のように決めておきましょう。
         // 0x81  : 0x00
@@ -478,6 +480,8 @@ namespace Solvimex.BIOS {
         return string.Format("v{0:X}.{1:X2}", major, minor);
       }
       catch (Exception ex) {
+        // A failed transfer still gives 0x81 its backed-up value back.
+        if (isBackedUp) this.WriteECConfig(ECConfigType.EC1_1, 0x81, backup);
         throw ex;
       }
     }
