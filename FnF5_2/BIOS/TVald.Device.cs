@@ -47,7 +47,7 @@ namespace Solvimex.BIOS
         }
 
         /// <summary>Closes the device handle.</summary>
-        private unsafe void chy()
+        private unsafe void CloseDevice()
         {
             if (IsSupportHCI())
             {

@@ -26,7 +26,7 @@ namespace Solvimex.BIOS
         private unsafe void Destroy()
         {
             
-            chy();
+            CloseDevice();
             
             // Set to -1 after release so the handle no longer holds a live value.
             Handle = (void*)-1;
@@ -48,7 +48,7 @@ namespace Solvimex.BIOS
             {
                 // The finalizer path still releases the native handle, but leaves the handle field
                 // untouched.
-                chy();
+                CloseDevice();
             }
         }
 

@@ -73,18 +73,18 @@ namespace Solvimex.Display.Control.AMD
         }
 
         /// <summary>Releases the conversion and the library (managed dispose).</summary>
-        private void cnc()
+        private void ReleaseManagedResources()
         {
             if (myconConversion != null)
             {
                 myconConversion.Dispose();
                 myconConversion = null;
             }
-            cnd();
+            ReleaseUnmanagedResources();
         }
 
         /// <summary>Releases the library.</summary>
-        private unsafe void cnd()
+        private unsafe void ReleaseUnmanagedResources()
         {
             ADL_Display_MonitorPowerState_Set = null;
             FreeADLFunctions();

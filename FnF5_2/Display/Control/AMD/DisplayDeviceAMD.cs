@@ -229,8 +229,8 @@ namespace Solvimex.Display.Control.AMD
         #region IDisposable メンバ
 
         /// <summary>
-        /// Clean-up on both branches is done by cnc and cnd. The base disposal runs in a finally
-        /// block either way.
+        /// Clean-up on both branches is done by ReleaseManagedResources and
+        /// ReleaseUnmanagedResources. The base disposal runs in a finally block either way.
         /// </summary>
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
@@ -238,7 +238,7 @@ namespace Solvimex.Display.Control.AMD
             {
                 try
                 {
-                    cnc();
+                    ReleaseManagedResources();
                 }
                 finally
                 {
@@ -249,7 +249,7 @@ namespace Solvimex.Display.Control.AMD
             {
                 try
                 {
-                    cnd();
+                    ReleaseUnmanagedResources();
                 }
                 finally
                 {

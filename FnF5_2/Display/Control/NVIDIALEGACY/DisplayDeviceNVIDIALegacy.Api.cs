@@ -20,7 +20,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
             isSupported = (hNvCplLib != null);
             if (isSupported)
             {
-                referencLibCnt++;
+                referenceLibCnt++;
                 ddNVIDIA = new Solvimex.Display.Control.NVIDIA.DisplayDeviceNVIDIA();
             }
         }

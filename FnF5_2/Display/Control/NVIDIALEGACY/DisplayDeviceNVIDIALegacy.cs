@@ -235,8 +235,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         [return: MarshalAs(UnmanagedType.U1)]
         bool GetTargetDeviceName(DisplayPathInfo path, ref TargetDeviceName tdn)
         {
-            List<byte> edid = null;
-            edid = new List<byte>();
+            List<byte> edid = new List<byte>();
             try
             {
                 if (CallGetEDID(path, ref edid) == DisplayErrorCode.Success)
@@ -246,14 +245,6 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
             }
             catch (Exception)
             {
-            }
-            finally
-            {
-                // List<byte> does not implement IDisposable, so this branch never runs.
-                if (edid as IDisposable != null)
-                {
-                    ((IDisposable)edid).Dispose();
-                }
             }
 
             return false;
@@ -330,15 +321,15 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         /// </summary>
         unsafe void FreeNvidiaLibrary()
         {
-            referencLibCnt--;
-            if (referencLibCnt <= 0)
+            referenceLibCnt--;
+            if (referenceLibCnt <= 0)
             {
                 if (hNvCplLib != null)
                 {
                     NativeMethods.FreeLibrary((IntPtr)hNvCplLib);
                     hNvCplLib = null;
                 }
-                referencLibCnt = 0;
+                referenceLibCnt = 0;
             }
         }
 
@@ -347,6 +338,6 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         unsafe IntPtr* hNvCplLib;
         Solvimex.Display.Control.NVIDIA.DisplayDeviceNVIDIA ddNVIDIA = null;
 
-        int referencLibCnt = 0;
+        int referenceLibCnt = 0;
     }
 }
