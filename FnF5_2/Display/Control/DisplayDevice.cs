@@ -31,8 +31,7 @@ namespace Solvimex.Display.Control
         {
             get
             {
-                string _name=((GPUType)gpuType).ToString();
-                return _name;
+                return gpuType.ToString();
             }
         }
         /// <summary>
@@ -93,10 +92,7 @@ namespace Solvimex.Display.Control
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool result6;
-                
-                result6 = useGenerator;
-                return result6;
+                return useGenerator;
             }
             [param: MarshalAs(UnmanagedType.U1)]
             set
@@ -127,9 +123,7 @@ namespace Solvimex.Display.Control
         {
             if (nextInstance != null)
             {
-                IDisposable _p;
-                _p = (IDisposable)nextInstance;
-                if (_p != null) _p.Dispose();
+                nextInstance.Dispose();
 
                 nextInstance = null;
             }
@@ -157,9 +151,7 @@ namespace Solvimex.Display.Control
             _ccd = new Solvimex.Display.Control.CCD.DisplayDeviceCCD();
             if (!_ccd.IsSupported())
             {
-               
-                IDisposable _a = (IDisposable)_ccd;
-                if (_a != null) _a.Dispose();
+                _ccd.Dispose();
             }
             else
             {
@@ -178,9 +170,7 @@ namespace Solvimex.Display.Control
             }
             else
             {
-              
-                IDisposable _a = (IDisposable)_intel;
-                if (_a != null) _a.Dispose();
+                _intel.Dispose();
             }
 
             
@@ -198,9 +188,7 @@ namespace Solvimex.Display.Control
             }
             else
             {
-                
-                IDisposable _a = (IDisposable)_nvidia;
-                if (_a != null) _a.Dispose();
+                _nvidia.Dispose();
             }
 
             
@@ -215,9 +203,7 @@ namespace Solvimex.Display.Control
             }
             else
             {
-                
-                IDisposable _a = (IDisposable)_amd;
-                if (_a != null) _a.Dispose();
+                _amd.Dispose();
             }
 
             
@@ -233,8 +219,7 @@ namespace Solvimex.Display.Control
             }
             else
             {
-                IDisposable _a = (IDisposable)_legacy;
-                if (_a != null) _a.Dispose();
+                _legacy.Dispose();
             }
 
             return _result;
@@ -260,10 +245,8 @@ namespace Solvimex.Display.Control
                 }
                 else
                 {
-                    IDisposable _a = (IDisposable)_result;
-                    if (_a != null) _a.Dispose();
+                    _result.Dispose();
 
-                    _result = null;
                     _result = new Solvimex.Display.Control.NVIDIA.DisplayDeviceNVIDIA();
                     if (_result.IsSupported())
                     {
@@ -271,10 +254,8 @@ namespace Solvimex.Display.Control
                     }
                     else
                     {
-                        IDisposable _b = (IDisposable)_result;
-                        if (_b != null) _b.Dispose();
+                        _result.Dispose();
 
-                        _result = null;
                         _result = new Solvimex.Display.Control.NVIDIALEGACY.DisplayDeviceNVIDIALegacy();
                         if (_result.IsSupported())
                         {
@@ -282,10 +263,8 @@ namespace Solvimex.Display.Control
                         }
                         else
                         {
-                            IDisposable _c = (IDisposable)_result;
-                            if (_c != null) _c.Dispose();
+                            _result.Dispose();
 
-                            _result = null;
                             _result = new Solvimex.Display.Control.AMD.DisplayDeviceAMD();
                             if (_result.IsSupported())
                             {
@@ -293,8 +272,7 @@ namespace Solvimex.Display.Control
                             }
                             else
                             {
-                                IDisposable _d = (IDisposable)_result;
-                                if (_d != null) _d.Dispose();
+                                _result.Dispose();
 
                                 _result = null;
                             }
@@ -405,8 +383,7 @@ namespace Solvimex.Display.Control
                     if (this.ChainGetCurrentDisplay(ref _anotheritem, ref _displayProcFlag) == 0 &&
                         _anotheritem.TopologyId == Topology.Extend)
                     {
-                        DisplayItem _buff = _anotheritem;
-                        SwapDisplayPathInfo(ref _buff);
+                        SwapDisplayPathInfo(ref _anotheritem);
                         _item = _anotheritem;
                     }
                 }
@@ -443,22 +420,17 @@ namespace Solvimex.Display.Control
         }
         public virtual DisplayItem GetCurrentDisplay()
         {
-            DisplayItem _result = null;
-            _result = new DisplayItem();
-            DisplayItem _buff;
+            DisplayItem _result = new DisplayItem();
             DisplayProcFlag _displayProcFlag = DisplayProcFlag.None;
             this.ChainGetCurrentDisplay(ref _result, ref _displayProcFlag);
 
-            _buff = _result;
-            return _buff;
+            return _result;
 
         }
         public virtual DisplayItem GetAllDisplayPaths()
         {
             DisplayProcFlag _displayProcFlag = DisplayProcFlag.None;
-            DisplayItem _result = null;
-
-            _result = new DisplayItem();
+            DisplayItem _result = new DisplayItem();
             
             this.ChainGetAllDisplayPaths(ref _result);
 
@@ -499,16 +471,14 @@ namespace Solvimex.Display.Control
         public virtual string[] GetAvailableDisplays(QueryMultiPath queryMultiPath)
         {
             
-            List<string> _list = null;
-            _list = new List<string>();
+            List<string> _list = new List<string>();
             this.ChainGetAvailableDisplays(queryMultiPath, ref _list);
             
             return _list.ToArray();
         }
         public virtual byte[] GetEDID(DisplayPathInfo path)
         {
-            List<byte> _list = null;
-            _list = new List<byte>();
+            List<byte> _list = new List<byte>();
             this.ChainGetEDID(path, ref _list);
 
             return _list.ToArray();
@@ -523,8 +493,7 @@ namespace Solvimex.Display.Control
 
         public virtual byte[] ReadI2C(DisplayPathInfo path, uint address, uint subaddress)
         {
-            List<byte> _list = null;
-            _list = new List<byte>();
+            List<byte> _list = new List<byte>();
             this.ChainReadI2C(path, address, subaddress, ref _list);
 
             return _list.ToArray();
@@ -553,11 +522,7 @@ namespace Solvimex.Display.Control
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool IsSupported()
         {
-            bool result6;
-            
-            result6 = isSupported;
-            return result6;
-            
+            return isSupported;
         }
 
         /// <summary>
@@ -934,15 +899,13 @@ namespace Solvimex.Display.Control
                         if (cachedAllDisplayItem != null)
                         {
                             cachedAllDisplayItem.Clear();
-                            IDisposable _a = cachedAllDisplayItem;
-                            if (_a != null) _a.Dispose();
+                            cachedAllDisplayItem.Dispose();
                             cachedAllDisplayItem = null;
                         }
                         if (cachedCurDisplayItem != null)
                         {
                             cachedCurDisplayItem.Clear();
-                            IDisposable _a = cachedCurDisplayItem;
-                            if (_a != null) _a.Dispose();
+                            cachedCurDisplayItem.Dispose();
                             cachedCurDisplayItem = null;
                         }
 
@@ -1011,9 +974,7 @@ namespace Solvimex.Display.Control
         /// </summary>
         protected string MakeAdapterDevicePath(int i, string signature)
         {
-            string _result;
-            _result=signature+i.ToString();
-            return _result;
+            return signature + i.ToString();
         }
         /// <summary>
         /// This returns -1 when the path lacks the signature or the rest is not a number. An
@@ -1024,7 +985,6 @@ namespace Solvimex.Display.Control
             int _result = -1;
             string _buff = null;
 
-            _result = -1;
             if (path.StartsWith(signature))
             {
                 _buff = path.Remove(0, signature.Length);
@@ -1072,9 +1032,9 @@ namespace Solvimex.Display.Control
                     _pa = item[1];
                     _pb = item[0];
 
-                    int _temp = (int)_pa.SourceID;
+                    uint _temp = _pa.SourceID;
                     _pa.SourceID = _pb.SourceID;
-                    _pb.SourceID = (uint)_temp;
+                    _pb.SourceID = _temp;
                     item.IsSourceResolution = false;
                 }
 
@@ -1325,8 +1285,7 @@ namespace Solvimex.Display.Control
                 {
                     _gputype |= GPUType.Intel;
                 }
-                IDisposable _a = (IDisposable)_result;
-                if (_a != null) _a.Dispose();
+                _result.Dispose();
 
 
                 _result = new Solvimex.Display.Control.NVIDIA.DisplayDeviceNVIDIA();
@@ -1334,24 +1293,21 @@ namespace Solvimex.Display.Control
                 {
                     _gputype |= GPUType.nVIDIA;
                 }
-                IDisposable _b = (IDisposable)_result;
-                if (_b != null) _b.Dispose();
+                _result.Dispose();
 
                 _result = new Solvimex.Display.Control.NVIDIALEGACY.DisplayDeviceNVIDIALegacy();
                 if (_result.IsSupported())
                 {
                     _gputype |= GPUType.nVIDIALegacy;
                 }
-                IDisposable _c = (IDisposable)_result;
-                if (_c != null) _c.Dispose();
+                _result.Dispose();
 
                 _result = new Solvimex.Display.Control.AMD.DisplayDeviceAMD();
                 if (_result.IsSupported())
                 {
                     _gputype |= GPUType.AMD;
                 }
-                IDisposable _d = (IDisposable)_result;
-                if (_d != null) _d.Dispose();
+                _result.Dispose();
 
 
             }
@@ -1364,8 +1320,7 @@ namespace Solvimex.Display.Control
                 // it a second time.
                 if (_result != null)
                 {
-                    IDisposable _a = (IDisposable)_result;
-                    if (_a != null) _a.Dispose();
+                    _result.Dispose();
                     _result = null;
                 }
 
