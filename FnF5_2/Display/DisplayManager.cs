@@ -54,7 +54,7 @@ namespace Solvimex.Display
             try
             {
                 item = new DisplayItem();
-                item.Key = "internal";
+                item.Key = Signature.DisplayConfigDeviceInternalKey;
                 // Each preset is deleted first, so a rebuild replaces it instead of adding a
                 // duplicate key to OrderKeys. It is added to the order only if the registry write
                 // succeeded.
@@ -89,7 +89,7 @@ namespace Solvimex.Display
             try
             {
                 item = new DisplayItem();
-                item.Key = "clone";
+                item.Key = Signature.DisplayConfigDeviceCloneKey;
                 this.DeleteDisplayItem(item.Key);
                 item.Name = "";
                 item.IsSourceResolution = false;
@@ -123,7 +123,7 @@ namespace Solvimex.Display
             try
             {
                 item = new DisplayItem();
-                item.Key = "external";
+                item.Key = Signature.DisplayConfigDeviceExternalKey;
                 this.DeleteDisplayItem(item.Key);
                 item.Name = "";
                 item.IsSourceResolution = false;
@@ -160,7 +160,7 @@ namespace Solvimex.Display
                 try
                 {
                     item = new DisplayItem();
-                    item.Key = "extend";
+                    item.Key = Signature.DisplayConfigDeviceExtendKey;
                     this.DeleteDisplayItem(item.Key);
                     item.Name = "";
                     item.IsSourceResolution = false;
@@ -194,7 +194,7 @@ namespace Solvimex.Display
                 try
                 {
                     item = new DisplayItem();
-                    item.Key = "switch";
+                    item.Key = Signature.DisplayConfigDeviceSwitchKey;
                     this.DeleteDisplayItem(item.Key);
                     item.Name = "";
                     item.IsSourceResolution = false;
@@ -221,7 +221,7 @@ namespace Solvimex.Display
             try
             {
                 item = new DisplayItem();
-                item.Key = "conf";
+                item.Key = Signature.DisplayConfigDeviceConfKey;
                 item.Name = "";
                 item.IsSourceResolution = false;
                 item.IsTargetMonitor = false;
@@ -241,7 +241,7 @@ namespace Solvimex.Display
             try
             {
                 item = new DisplayItem();
-                item.Key = "save";
+                item.Key = Signature.DisplayConfigDeviceSaveKey;
 				item.Name = "";
                 item.IsSourceResolution = false;
                 item.IsTargetMonitor = false;
@@ -260,7 +260,7 @@ namespace Solvimex.Display
                 this.storage.WriteItem(item.Key, item);
 
                 // The order is written once, after every preset has been added.
-                this.storage.WriteKeys("Order", this.OrderKeys);
+                this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
             }
             finally
             {
@@ -373,14 +373,12 @@ namespace Solvimex.Display
         private string GetCurrentKey(string[] keys, DisplayItem curitem)
         {
             string retval = null;
-            string curkey = "internal";
+            string curkey = Signature.DisplayConfigDeviceInternalKey;
 
             bool iscr = false;
             string maybekey = null;
             DisplayItem tempitem = null;
             string tempkey = null;
-
-            retval = null;
 
             try
             {
@@ -459,24 +457,16 @@ namespace Solvimex.Display
         public string[] GetAvailableDisplayKeys(ref string curkey, bool isRecursiveAll)
         {
             DisplayItem item = null;
-            bool _isRecursiveProcess = false;
             string tempkey = null;
             List<string> sources = new List<string>();
 
             DisplayScripter ds = null;
             List<string> availables = null;
-            DisplayItem curitembak = null;
-            int nLCDCnt = 0;
+            DisplayItem allitem = null;
+            int externalCount = 0;
             bool isFindInternal = false;
-            DataType.DisplayItem maybeitem = null;
+            DataType.DisplayItem curitem = null;
             string maybekey = null;
-
-            maybeitem = null;
-            ds = null;
-            tempkey = null;
-            maybekey = null;
-            item = null;
-            sources = new List<string>();
 
             // The cache is rebuilt on every pass. GetDisplayItem reads the cache before the
             // registry, so entries left over from an earlier hardware state would otherwise win.
@@ -485,21 +475,21 @@ namespace Solvimex.Display
             string[] retval;
             try
             {
-                curitembak = this.displayDevice.GetAllDisplayPaths();
+                allitem = this.displayDevice.GetAllDisplayPaths();
 
-                maybeitem = this.displayDevice.GetCurrentDisplay();
+                curitem = this.displayDevice.GetCurrentDisplay();
 
-                nLCDCnt = 0;
+                externalCount = 0;
                 isFindInternal = false;
 
                 // conversionmap 생성
-                for (int i = 0; i < curitembak.Count; i++)
+                for (int i = 0; i < allitem.Count; i++)
                 {
-                    if (true == curitembak[i].IsTargetAvailable)
+                    if (true == allitem[i].IsTargetAvailable)
                     {
-                        if (OutputTechnology.INTERNAL != curitembak[i].OutputConnector)
+                        if (OutputTechnology.INTERNAL != allitem[i].OutputConnector)
                         {
-                            nLCDCnt++;
+                            externalCount++;
                         }
                         else
                         {
@@ -517,7 +507,7 @@ namespace Solvimex.Display
 
                 // The conversion map is rebuilt from the current paths on every discovery pass.
                 // The old map is disposed first because this class owns it.
-                this.conversionMap = new DisplayItem(curitembak);
+                this.conversionMap = new DisplayItem(allitem);
                 this.commonConConversion.Convert(GPUType.Generic, ref this.conversionMap, 0, 0);
 
                 availables = new List<string>();
@@ -559,7 +549,7 @@ namespace Solvimex.Display
                         // internal panel, only Single_External is re-resolved, and only while it
                         // is selectable. In all other cases, selectable items have their paths
                         // cleared so the generator below rebuilds them for the present hardware.
-                        if (nLCDCnt<2)
+                        if (externalCount<2)
                         {
                             if (true == item.IsSelectable)
                             {
@@ -567,7 +557,7 @@ namespace Solvimex.Display
                                 _ischange = true;
                             }
                         }
-                        else if(false==isFindInternal && nLCDCnt == 2)
+                        else if(false==isFindInternal && externalCount == 2)
                         {
                             if(Topology.Single_External == item.TopologyId)
                             {
@@ -598,7 +588,7 @@ namespace Solvimex.Display
                         if (item.Generator != null && item.Generator.Length > 0)
                         {
 
-                            using (ds = new DisplayScripter(this.displayDevice, this.conversionMap, maybeitem, item.Generator))
+                            using (ds = new DisplayScripter(this.displayDevice, this.conversionMap, curitem, item.Generator))
                             {
 
                                 ds.DynamicParser(ref item);
@@ -609,7 +599,7 @@ namespace Solvimex.Display
                         // for Swap
                         if (item.TopologyId == Topology.Swap12)
                         {
-                            if (maybeitem.TopologyId == Topology.Extend && maybeitem.Count == 2)
+                            if (curitem.TopologyId == Topology.Extend && curitem.Count == 2)
                             {
                                 item.IsShown = true;
                                 _ischange = true;
@@ -638,7 +628,7 @@ namespace Solvimex.Display
                 // written above.
                 availables.AddRange(displayDevice.GetAvailableDisplays(GetDisplayMultiPath));
 
-                curkey = GetCurrentKey(availables.ToArray(), maybeitem);
+                curkey = GetCurrentKey(availables.ToArray(), curitem);
 
                 // use available
                 foreach (string key in this.OrderKeys)
@@ -664,19 +654,19 @@ namespace Solvimex.Display
                 // keys when their stored item is shown.
                 using (confionditem = new DataType.DisplayItem())
                 {
-                    if (this.storage.ReadItem("conf", ref confionditem))
+                    if (this.storage.ReadItem(Signature.DisplayConfigDeviceConfKey, ref confionditem))
                     {
                         if (confionditem.IsShown == true)
                         {
-                            sources.Add("conf");
+                            sources.Add(Signature.DisplayConfigDeviceConfKey);
                         }
                     }
 
-                    if (this.storage.ReadItem("save", ref confionditem))
+                    if (this.storage.ReadItem(Signature.DisplayConfigDeviceSaveKey, ref confionditem))
                     {
                         if (confionditem.IsShown == true)
                         {
-                            sources.Add("save");
+                            sources.Add(Signature.DisplayConfigDeviceSaveKey);
                         }
                     }
                 }
@@ -694,7 +684,7 @@ namespace Solvimex.Display
                 }
                 else
                 {
-                    curkey = "conf";
+                    curkey = Signature.DisplayConfigDeviceConfKey;
                     sources.Add(curkey);
                 }
             }
@@ -768,7 +758,7 @@ namespace Solvimex.Display
                     // New items go to the front of the order, and the order is written back to the
                     // registry at once.
                     this.OrderKeys.Insert(0, item.Key);
-                    this.storage.WriteKeys("Order", this.OrderKeys);
+                    this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
 
                     retval = true;
                 }
@@ -969,7 +959,7 @@ namespace Solvimex.Display
                                 this.storage.WriteItem(item.Key, item);
 
                                 this.OrderKeys.Insert(0, item.Key);
-                                this.storage.WriteKeys("Order", this.OrderKeys);
+                                this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
                             }
                             else
                             {
@@ -1045,7 +1035,7 @@ namespace Solvimex.Display
                 }
             }
 
-            this.storage.WriteKeys("Order", this.OrderKeys);
+            this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
         }
 
         /// 모든 경로 정보
@@ -1186,7 +1176,7 @@ namespace Solvimex.Display
 
             this.OrderKeys[index1] = key2;
             this.OrderKeys[index2] = key1;
-            this.storage.WriteKeys("Order", this.OrderKeys);
+            this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
 
             return true;
         }
@@ -1228,14 +1218,14 @@ namespace Solvimex.Display
                     if (this.OrderKeys[i] == beforekey)
                     {
                         this.OrderKeys.Insert(i, key);
-                        this.storage.WriteKeys("Order", this.OrderKeys);
+                        this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
                         return true;
                     }
                 }
             }
 
             this.OrderKeys.Add(key);
-            this.storage.WriteKeys("Order", this.OrderKeys);
+            this.storage.WriteKeys(Signature.DisplayConfigOrderValue, this.OrderKeys);
 
             return true;
         }
@@ -1266,9 +1256,7 @@ namespace Solvimex.Display
 
             try
             {
-                DisplayItem readitem = item;
-
-                if (this.storage.ReadItem(key, ref readitem) == false)
+                if (this.storage.ReadItem(key, ref item) == false)
                 {
                     return;
                 }
@@ -1416,7 +1404,7 @@ namespace Solvimex.Display
         {
             // The in-memory order is replaced entirely by the registry copy.
             this.OrderKeys.Clear();
-            this.storage.ReadKeys("Order", ref this.OrderKeys);
+            this.storage.ReadKeys(Signature.DisplayConfigOrderValue, ref this.OrderKeys);
         }
 
         /// Resolution Zoom
@@ -1505,7 +1493,7 @@ namespace Solvimex.Display
                 Region2D sizecurcheck = new Region2D(curitem[0].SourceMode.Width, curitem[0].SourceMode.Height);
 
                 zoomlist = new List<Region2D>();
-                Dictionary<Region2D, Rational> rot = new Dictionary<Region2D, Rational>();
+                Dictionary<Region2D, Rational> refreshrates = new Dictionary<Region2D, Rational>();
                 // The zoom list always takes its fixed 1024x768 and 800x600 steps from the block
                 // below, so the saved or current size is added only when it is neither of them.
                 // This keeps the dictionary from getting a duplicate key, which Dictionary.Add
@@ -1516,7 +1504,7 @@ namespace Solvimex.Display
                     if (sizeactivecheck.X != 1024 || sizeactivecheck.Y != 768)
                     {
                         zoomlist.Add(sizeactivecheck);
-                        rot.Add(sizeactivecheck, refreshratecheck);
+                        refreshrates.Add(sizeactivecheck, refreshratecheck);
                     }
                     else
                     {//2015-11-17, added, BTO-T32155
@@ -1526,15 +1514,13 @@ namespace Solvimex.Display
 
                 if (dmi.ActiveSize.X >= 1024 && dmi.ActiveSize.Y >= 768)
                 {
-                    Region2D tem1024 = new Region2D(1024, 768);
-                    zoomlist.Add(tem1024);
-                    rot.Add(new Region2D(1024, 768), dmi.vSyncFreq);
+                    zoomlist.Add(new Region2D(1024, 768));
+                    refreshrates.Add(new Region2D(1024, 768), dmi.vSyncFreq);
                 }
                 if (dmi.ActiveSize.X >= 800 && dmi.ActiveSize.Y >= 600)
                 {
-                    Region2D tem800 = new Region2D(800, 600);
-                    zoomlist.Add(tem800);
-                    rot.Add(new Region2D(800, 600), dmi.vSyncFreq);
+                    zoomlist.Add(new Region2D(800, 600));
+                    refreshrates.Add(new Region2D(800, 600), dmi.vSyncFreq);
                 }
 
                 if (zoomlist.Count <= 0)
@@ -1570,11 +1556,11 @@ namespace Solvimex.Display
                     next = 0;
                 }
 
-                Region2D sizecun = zoomlist[next];
+                Region2D sizenext = zoomlist[next];
 
                 // A list with a single entry that equals the current size leaves nothing to step
                 // to, so this returns without changing the mode.
-                if (sizecurcheck == sizecun)
+                if (sizecurcheck == sizenext)
                 {
                     return true;
                 }
@@ -1589,8 +1575,7 @@ namespace Solvimex.Display
                 {
                     if (curitem[0].OutputConnector == OutputTechnology.INTERNAL)
                     {
-                        Region2D activecheck = dmi.ActiveSize;
-                        if (zoomlist[next] != activecheck)
+                        if (zoomlist[next] != dmi.ActiveSize)
                         {
                             dpi.Scaling = ScalingType.Stretched;
                         }
@@ -1600,8 +1585,7 @@ namespace Solvimex.Display
 
                 dpi.SourceMode.Width = zoomlist[next].X;
                 dpi.SourceMode.Height = zoomlist[next].Y;
-                Region2D cunnext = zoomlist[next];
-                dpi.RefreshRate = rot[cunnext];
+                dpi.RefreshRate = refreshrates[zoomlist[next]];
 
                 curitem.IsSourceResolution = true;
                 curitem.SetAt(0, dpi);
@@ -1630,7 +1614,7 @@ namespace Solvimex.Display
             DisplayItem displayitem = new DisplayItem();
             try
             {
-                if (storage.ReadItem("save", ref displayitem))
+                if (storage.ReadItem(Signature.DisplayConfigDeviceSaveKey, ref displayitem))
                 {
                     if (displayitem.IsShown == true)
                     {
@@ -1656,12 +1640,12 @@ namespace Solvimex.Display
             {
                 // When the entry is missing and the item is being hidden, it is written with
                 // whatever key the empty item holds.
-                bool isreaded = this.storage.ReadItem("save", ref displayitem);
+                bool isreaded = this.storage.ReadItem(Signature.DisplayConfigDeviceSaveKey, ref displayitem);
                 if (isShow == true)
                 {
                     if (isreaded == false)
                     {
-                        displayitem.Key = "save";
+                        displayitem.Key = Signature.DisplayConfigDeviceSaveKey;
                         displayitem.Name = "";
                         displayitem.IsSourceResolution = false;
                         displayitem.IsTargetMonitor = false;

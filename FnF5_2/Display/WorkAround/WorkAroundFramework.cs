@@ -33,7 +33,7 @@ namespace Solvimex.Display.WorkAround
             RegistryKey user = null;
             bool ret = false;
 
-            user = Registry.CurrentUser.OpenSubKey(@"Software\Solvimex\DisplayConfig\WA");
+            user = Registry.CurrentUser.OpenSubKey(Signature.DisplayConfigWorkaroundKey);
             ret = true;
 
             if (user != null)

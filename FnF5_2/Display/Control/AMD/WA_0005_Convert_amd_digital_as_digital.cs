@@ -29,10 +29,10 @@ namespace Solvimex.Display.Control.AMD
                 return;
 
             // HotKey状態以外のCapFlagは参照しないで出力設定を叩く
-            if (IsFlagged(hotkeyflag, 32u) ||
-                IsFlagged(hotkeyflag, 128u) ||
-                IsFlagged(hotkeyflag, 16u) ||
-                IsFlagged(hotkeyflag, 64u))
+            if (IsFlagged(hotkeyflag, (uint)HotKey.DVIxDpChange) ||
+                IsFlagged(hotkeyflag, (uint)HotKey.DPxDVIChange) ||
+                IsFlagged(hotkeyflag, (uint)HotKey.HDMIxDPChange) ||
+                IsFlagged(hotkeyflag, (uint)HotKey.DPxHDMIChange))
             {
                 OutputTechnology[] technologies = null;
                 // Sorted by TargetID so slot 0 and slot 1 follow TargetID order; a duplicate
@@ -71,43 +71,43 @@ namespace Solvimex.Display.Control.AMD
 
                 // Bit 16 takes priority over 32 for slot 0; if 16 is set the 32 branch is never
                 // reached even when both are on.
-                if (IsFlagged(hotkeyflag, 16u))
+                if (IsFlagged(hotkeyflag, (uint)HotKey.HDMIxDPChange))
                 {
                     technologies[0] = OutputTechnology.HDMI;
                     // Slot 1 exists only with two or more digital outputs; 128 outranks 64 for it,
                     // and with neither it stays Unknown.
                     if (technologies.Length > 1)
                     {
-                        if (IsFlagged(hotkeyflag, 128u))
+                        if (IsFlagged(hotkeyflag, (uint)HotKey.DPxDVIChange))
                         {
                             technologies[1] = OutputTechnology.DISPLAYPORT_EXTERNAL;
                         }
-                        else if (IsFlagged(hotkeyflag, 64u))
+                        else if (IsFlagged(hotkeyflag, (uint)HotKey.DPxHDMIChange))
                         {
                             technologies[1] = OutputTechnology.HDMI;
                         }
                     }
                 }
-                else if (IsFlagged(hotkeyflag, 32u))
+                else if (IsFlagged(hotkeyflag, (uint)HotKey.DVIxDpChange))
                 {
                     technologies[0] = OutputTechnology.DISPLAYPORT_EXTERNAL;
                     if (technologies.Length > 1)
                     {
-                        if (IsFlagged(hotkeyflag, 128u))
+                        if (IsFlagged(hotkeyflag, (uint)HotKey.DPxDVIChange))
                         {
                             technologies[1] = OutputTechnology.DISPLAYPORT_EXTERNAL;
                         }
-                        else if (IsFlagged(hotkeyflag, 64u))
+                        else if (IsFlagged(hotkeyflag, (uint)HotKey.DPxHDMIChange))
                         {
                             technologies[1] = OutputTechnology.HDMI;
                         }
                     }
                 }
-                else if (IsFlagged(hotkeyflag, 128u))
+                else if (IsFlagged(hotkeyflag, (uint)HotKey.DPxDVIChange))
                 {
                     technologies[0] = OutputTechnology.DISPLAYPORT_EXTERNAL;
                 }
-                else if (IsFlagged(hotkeyflag, 64u))
+                else if (IsFlagged(hotkeyflag, (uint)HotKey.DPxHDMIChange))
                 {
                     technologies[0] = OutputTechnology.HDMI;
                 }

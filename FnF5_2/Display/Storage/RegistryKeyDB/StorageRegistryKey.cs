@@ -480,7 +480,7 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 			try
 			{
 				keyRoot = Registry.CurrentUser.OpenSubKey(rootKeyName, false);
-				Int32 i = (Int32)keyRoot.GetValue("Generated", (int)(Int32)0);
+				Int32 i = (Int32)keyRoot.GetValue("Generated", 0);
 				if (i == 0)
 				{
 					b = false;
