@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using System.Security.Cryptography;
 namespace Solvimex.Display.Color.DataType
 {
     class ColorSerializeTool<T>
@@ -10,7 +9,7 @@ namespace Solvimex.Display.Color.DataType
         /// </summary>
         public static T Deserialize(XmlReader reader, string element, XmlSerializer serializer)
         {
-            T AllPresetList = default(T);
+            T result = default(T);
             // At an end tag there is no wrapper to read, so the type's default is returned and the
             // reader stays put.
             if (reader.NodeType != XmlNodeType.EndElement)
@@ -19,11 +18,11 @@ namespace Solvimex.Display.Color.DataType
 
                 // Runs between the wrapper tags; the following ReadEndElement leaves the reader at
                 // the next node.
-                AllPresetList = (T)serializer.Deserialize(reader);
+                result = (T)serializer.Deserialize(reader);
 
                 reader.ReadEndElement();    
             }
-            return AllPresetList;
+            return result;
         }
     }
 }
