@@ -84,8 +84,7 @@ namespace Solvimex.BIOS {
     private bool CheckAXStatus(uint ax) {
       // AX counts as success only when bits 8 to 15 are all zero. For example, 0x0000 and 0x00FF
       // succeed, while 0x8000 fails.
-      Byte result = ((ax & 0x0000FF00) == 0 ? (Byte)1 : (Byte)0);
-      return (result != 0);
+      return (ax & 0x0000FF00) == 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -172,7 +171,7 @@ namespace Solvimex.BIOS {
 
     private void releaseTvald() {
       if (this.tvald != null) {
-        (this.tvald as IDisposable).Dispose();
+        this.tvald.Dispose();
         // Clearing the field makes a second Dispose call do nothing.
         this.tvald = null;
       }
@@ -524,8 +523,7 @@ namespace Solvimex.BIOS {
     #region Get Digital DeviceData
 
     public SortedDictionary<int, DigitalDisplayGroupInfo> GetDigitalDisplayPortInfo() {
-      uint[] exarray, typearray , plugarray, priorarray = null;
-      plugarray = typearray = priorarray = exarray = null;
+      uint[] exarray, typearray, plugarray, priorarray;
       // The raw arrays from the BIOS are discarded; only the decoded groups are returned.
       return GetDigitalDisplayPortInfo(out exarray , out typearray, out plugarray, out priorarray);
     }

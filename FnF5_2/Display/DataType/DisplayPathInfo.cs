@@ -560,67 +560,61 @@ namespace Solvimex.Display.DataType {
                 // Elements must appear in exactly the order WriteXml emits them, because each read
                 // consumes the next sibling by name. Reordering either method alone makes older or
                 // newer files unreadable.
-                this.pixelRate = (Int64)ValueSerializeTool<Int64>.Deserialize(
+                this.pixelRate = ValueSerializeTool<Int64>.Deserialize(
                                                               reader,
                                                               "PixelRate",
                                                               valueSerializer);
 
                 // hSyncFreq
                 arraySerializer3 = new XmlSerializer(typeof(Rational));
-                Rational _hsyncFreq = (Rational)ValueSerializeTool<Rational>.Deserialize(
+                this.hsyncFreq = ValueSerializeTool<Rational>.Deserialize(
                                                     reader,
                                                     "hSyncFreq",
                                                     arraySerializer3);
-                // The value is read into a local first and then stored, so the field is only
-                // assigned once the helper has returned.
-                this.hsyncFreq = _hsyncFreq;
 
                 // vSyncFreq
-                Rational _vsyncFreq = (Rational)ValueSerializeTool<Rational>.Deserialize(
+                this.vsyncFreq = ValueSerializeTool<Rational>.Deserialize(
                                                     reader,
                                                     "vSyncFreq",
                                                     arraySerializer3);
-                this.vsyncFreq = _vsyncFreq;
 
                 // ActiveSize
                 arraySerializer2 = new XmlSerializer(typeof(Region2D));
-                Region2D _activeSize = (Region2D)ValueSerializeTool<Region2D>.Deserialize(
+                this.activeSize = ValueSerializeTool<Region2D>.Deserialize(
                                                     reader,
                                                     "ActiveSize",
                                                     arraySerializer2);
-                this.activeSize = _activeSize;
 
                 // TotalSize
-                Region2D _totalSize = (Region2D)ValueSerializeTool<Region2D>.Deserialize(
+                this.totalSize = ValueSerializeTool<Region2D>.Deserialize(
                                                     reader,
                                                     "TotalSize",
                                                     arraySerializer2);
-                this.totalSize = _totalSize;
 
                 // VideoStandard
                 valueSerializer2 = new XmlSerializer(typeof(UInt32));
-                this.videoStandard = (UInt32)ValueSerializeTool<UInt32>.Deserialize(
+                this.videoStandard = ValueSerializeTool<UInt32>.Deserialize(
                                                       reader,
                                                       "VideoStandard",
                                                       valueSerializer2);
 
                 // ScanLineOrdering
                 valueSerializer3 = new XmlSerializer(typeof(ScanlineOrdering));
-                this.scanLineOrdering = (ScanlineOrdering)ValueSerializeTool<ScanlineOrdering>.Deserialize(
+                this.scanLineOrdering = ValueSerializeTool<ScanlineOrdering>.Deserialize(
                                                                  reader,
                                                                  "ScanLineOrdering",
                                                                  valueSerializer3);
 
                 // IsUseGammaTable
                 valueSerializer7 = new XmlSerializer(typeof(Boolean));
-                this.isUseGammaTable = (Boolean)ValueSerializeTool<Boolean>.Deserialize(
+                this.isUseGammaTable = ValueSerializeTool<Boolean>.Deserialize(
                                                                  reader,
                                                                  "IsUseGammaTable",
                                                                  valueSerializer7);
 
                 // IsUseGamma3DTable
                 valueSerializer6 = new XmlSerializer(typeof(Boolean));
-                this.isUseGamma3DTable = (Boolean)ValueSerializeTool<Boolean>.Deserialize(
+                this.isUseGamma3DTable = ValueSerializeTool<Boolean>.Deserialize(
                                                                  reader,
                                                                  "IsUseGamma3DTable",
                                                                  valueSerializer6);
@@ -629,21 +623,21 @@ namespace Solvimex.Display.DataType {
                 arraySerializer = new XmlSerializer(typeof(ColorsData));
                 // Whatever the helper returns replaces the default objects set by the constructor,
                 // so these members can end up null after reading.
-                this.colors = (ColorsData)ValueSerializeTool<ColorsData>.Deserialize(
+                this.colors = ValueSerializeTool<ColorsData>.Deserialize(
                                                               reader,
                                                               "Colors",
                                                               arraySerializer);
 
                 // GammaTable
                 arraySerializer4 = new XmlSerializer(typeof(GammaArray));
-                this.gammaTable = (GammaArray)ValueSerializeTool<GammaArray>.Deserialize(
+                this.gammaTable = ValueSerializeTool<GammaArray>.Deserialize(
                                                               reader,
                                                               "GammaTable",
                                                               arraySerializer4);
 
                 // Gamma3DTable
                 arraySerializer5 = new XmlSerializer(typeof(GammaArray3D));
-                this.gamma3DTable = (GammaArray3D)ValueSerializeTool<GammaArray3D>.Deserialize(
+                this.gamma3DTable = ValueSerializeTool<GammaArray3D>.Deserialize(
                                                               reader,
                                                               "Gamma3DTable",
                                                               arraySerializer5);
@@ -1242,13 +1236,13 @@ namespace Solvimex.Display.DataType
                 // The read order mirrors WriteXml field by field. Adding a field means inserting
                 // it at the same position in both methods, or documents written before the change
                 // will no longer line up.
-                this.sourceID = (UInt32)ValueSerializeTool<UInt32>.Deserialize(
+                this.sourceID = ValueSerializeTool<UInt32>.Deserialize(
                     reader, 
                     "SourceID",
                     valueSerializer);
 
                 // TargetID
-                this.targetID = (UInt32)ValueSerializeTool<UInt32>.Deserialize(
+                this.targetID = ValueSerializeTool<UInt32>.Deserialize(
                     reader,
                     "TargetID",
                     valueSerializer);
@@ -1256,7 +1250,7 @@ namespace Solvimex.Display.DataType
                  valueSerializer4 = new XmlSerializer(typeof(Boolean));
 
                 // IsTargetAvailable
-                this.isTargetAvailable = (Boolean)ValueSerializeTool<Boolean>.Deserialize(
+                this.isTargetAvailable = ValueSerializeTool<Boolean>.Deserialize(
                     reader,
                     "IsTargetAvailable",
                     valueSerializer4);
@@ -1264,7 +1258,7 @@ namespace Solvimex.Display.DataType
                 valueSerializer2 = new XmlSerializer(typeof(String));
 
                 // AdapterDevicePath
-                this.AdapterDevicePath = (String)ValueSerializeTool<String>.Deserialize(
+                this.AdapterDevicePath = ValueSerializeTool<String>.Deserialize(
                      reader, 
                     "AdapterDevicePath",
                     valueSerializer2);
@@ -1272,78 +1266,75 @@ namespace Solvimex.Display.DataType
                 valueSerializer3 = new XmlSerializer(typeof(OutputTechnology));
 
                 // OutputConnector
-                this.outputConnector = (OutputTechnology)ValueSerializeTool<OutputTechnology>.Deserialize(
+                this.outputConnector = ValueSerializeTool<OutputTechnology>.Deserialize(
                     reader, 
                     "OutputConnector",
                     valueSerializer3);
                 // OutputConnectorAlias
-                this.outputConnectorAlias = (OutputTechnology)ValueSerializeTool<OutputTechnology>.Deserialize(
+                this.outputConnectorAlias = ValueSerializeTool<OutputTechnology>.Deserialize(
                     reader, 
                     "OutputConnectorAlias",
                     valueSerializer3);
                 // IsUseOutputConnectorAlias
-                this.isUseOutputConnectorAlias = (Boolean)ValueSerializeTool<Boolean>.Deserialize(
+                this.isUseOutputConnectorAlias = ValueSerializeTool<Boolean>.Deserialize(
                     reader, 
                     "IsUseOutputConnectorAlias",
                     valueSerializer4);
 
                 // OutputConnectorDisplayName
-                this.outputConnectorDisplayName = (String)ValueSerializeTool<String>.Deserialize(
+                this.outputConnectorDisplayName = ValueSerializeTool<String>.Deserialize(
                     reader,
                     "OutputConnectorDisplayName",
                     valueSerializer2);
 
                 // Rotation
                 valueSerializer5 = new XmlSerializer(typeof(Rotation));
-                this.rotation = (Rotation)ValueSerializeTool<Rotation>.Deserialize(
+                this.rotation = ValueSerializeTool<Rotation>.Deserialize(
                      reader, 
                     "Rotation",
                     valueSerializer5);
 
                 // Scaling
                 valueSerializer6 = new XmlSerializer(typeof(ScalingType));
-                this.scaling = (ScalingType)ValueSerializeTool<ScalingType>.Deserialize(
+                this.scaling = ValueSerializeTool<ScalingType>.Deserialize(
                      reader, 
                     "Scaling",
                     valueSerializer6);
 
                 // ScanLineOrdering
                 valueSerializer7 = new XmlSerializer(typeof(ScanlineOrdering));
-                this.scanLineOrdering = (ScanlineOrdering)ValueSerializeTool<ScanlineOrdering>.Deserialize(
+                this.scanLineOrdering = ValueSerializeTool<ScanlineOrdering>.Deserialize(
                     reader, 
                     "ScanLineOrdering",
                     valueSerializer7);
 
                 // RefreshRate
                 valueSerializer8 = new XmlSerializer(typeof(Rational));
-                // Read into a local first and then stored, matching how the Rational fields of
-                // TargetModeInfo are read.
-                Rational _refreshRate = (Rational)ValueSerializeTool<Rational>.Deserialize(
+                this.refreshRate = ValueSerializeTool<Rational>.Deserialize(
                      reader, 
                     "RefreshRate",
                     valueSerializer8);
-                this.refreshRate = _refreshRate;
 
                 // SourceMode
                 arraySerializer = new XmlSerializer(typeof(SourceModeInfo));
                 // Each nested object is rebuilt by its own type's serializer and replaces the
                 // instance the constructor made, so the clone-on-set rule of the full constructor
                 // does not apply here.
-                this.SourceMode = (SourceModeInfo)ValueSerializeTool<SourceModeInfo>.Deserialize(
+                this.SourceMode = ValueSerializeTool<SourceModeInfo>.Deserialize(
                     reader, 
                     "SourceMode",
                     arraySerializer);
 
                 // TargetMode
                 arraySerializer2 = new XmlSerializer(typeof(TargetModeInfo));
-                this.TargetMode = (TargetModeInfo)ValueSerializeTool<TargetModeInfo>.Deserialize(
+                this.TargetMode = ValueSerializeTool<TargetModeInfo>.Deserialize(
                     reader, 
                     "TargetMode",
                     arraySerializer2);
 
                 // TargetDevice
                 XmlSerializer arraySerializer3 = new XmlSerializer(typeof(TargetDeviceName));
-                this.TargetDevice = (TargetDeviceName)ValueSerializeTool<TargetDeviceName>.Deserialize(
+                this.TargetDevice = ValueSerializeTool<TargetDeviceName>.Deserialize(
                     reader, 
                     "TargetDevice",
                     arraySerializer3);

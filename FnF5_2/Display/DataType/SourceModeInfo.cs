@@ -212,13 +212,8 @@ namespace Solvimex.Display.DataType
             ValueSerializeTool<uint>.Serialize(writer, "Width", this.width, sz2);
             ValueSerializeTool<uint>.Serialize(writer, "Height", this.height, sz2);
 
-            PointL __tmp_position;
-            __tmp_position = this.position;
-            ValueSerializeTool<PointL>.Serialize(writer, "Position", __tmp_position, sz);
-
-            PointL __tmp_grid;
-            __tmp_grid = this.grid;
-            ValueSerializeTool<PointL>.Serialize(writer, "Grid", __tmp_grid, sz);
+            ValueSerializeTool<PointL>.Serialize(writer, "Position", this.position, sz);
+            ValueSerializeTool<PointL>.Serialize(writer, "Grid", this.grid, sz);
         
         }
 
@@ -245,13 +240,8 @@ namespace Solvimex.Display.DataType
             this.width = ValueSerializeTool<uint>.Deserialize(reader, "Width", sz2);
             this.height = ValueSerializeTool<uint>.Deserialize(reader, "Height", sz2);
 
-            PointL __tmp_position;
-            __tmp_position = ValueSerializeTool<PointL>.Deserialize(reader, "Position", sz);
-            this.position = __tmp_position;
-
-            PointL __tmp_grid;
-            __tmp_grid = ValueSerializeTool<PointL>.Deserialize(reader, "Grid", sz);
-            this.grid = __tmp_grid;
+            this.position = ValueSerializeTool<PointL>.Deserialize(reader, "Position", sz);
+            this.grid = ValueSerializeTool<PointL>.Deserialize(reader, "Grid", sz);
 
             reader.ReadEndElement();
         }
