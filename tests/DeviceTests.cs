@@ -202,17 +202,17 @@ namespace FnF5_2.Tests
             // AMD folder, through the AMD backend's conversion: the hotkey pairs label the digital ports.
             DisplayItem amd = Digital(OutputTechnology.DVI, OutputTechnology.HDMI);
             uint capable = (uint)(HotKey.DVIxDpChange | HotKey.HDMIxDPChange | HotKey.DPxHDMIChange);
-            ItemConversion.X64.Convert(GPUType.AMD, ref amd, capable, (uint)(HotKey.HDMIxDPChange | HotKey.DPxHDMIChange));
+            ItemConversion.ForAMD.Convert(GPUType.AMD, ref amd, capable, (uint)(HotKey.HDMIxDPChange | HotKey.DPxHDMIChange));
             Assert.Equal(OutputTechnology.HDMI, amd[0].GetOutputConnector());
             Assert.Equal(OutputTechnology.HDMI, amd[1].GetOutputConnector());
             DisplayItem notAmd = Digital(OutputTechnology.DVI, OutputTechnology.HDMI);
-            ItemConversion.X64.Convert(GPUType.Intel, ref notAmd, capable, (uint)HotKey.HDMIxDPChange);
+            ItemConversion.ForAMD.Convert(GPUType.Intel, ref notAmd, capable, (uint)HotKey.HDMIxDPChange);
             Assert.Equal(OutputTechnology.DVI, notAmd[0].GetOutputConnector());
             // One target reached from two sources is one port.
             DisplayItem twoSources = Digital(OutputTechnology.DVI, OutputTechnology.DVI);
             twoSources[1].TargetID = twoSources[0].TargetID;
             twoSources[1].SourceID = 1;
-            ItemConversion.X64.Convert(GPUType.AMD, ref twoSources, capable, (uint)HotKey.HDMIxDPChange);
+            ItemConversion.ForAMD.Convert(GPUType.AMD, ref twoSources, capable, (uint)HotKey.HDMIxDPChange);
             Assert.Equal(OutputTechnology.HDMI, twoSources[1].GetOutputConnector());
 
             // CCD folder, Intel: with DVIMode alone the HDMI port is the DVI one.

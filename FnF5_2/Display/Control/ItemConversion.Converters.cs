@@ -9,7 +9,7 @@ namespace Solvimex.Display.Control {
     }
 
     /// <summary>The conversion of the AMD backend: its folder's workarounds.</summary>
-    public static ItemConversion X64 {
+    public static ItemConversion ForAMD {
       get {
         ItemConversion c = new ItemConversion();
         c.ConversionDelegate += AMD.WA_0004_Convert_amd_digital_as_dpdvihdmi.Converter;

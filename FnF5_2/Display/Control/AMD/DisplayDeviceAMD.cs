@@ -35,7 +35,7 @@ namespace Solvimex.Display.Control.AMD
         unsafe IntPtr* hADLApi;
         const string AMDSignature = "AMD";
 
-        ItemConversion myconConversion = ItemConversion.X64;
+        ItemConversion myconConversion = ItemConversion.ForAMD;
         OSType NowOSType = OSType.Undefine;
 
         /// <summary>

@@ -45,20 +45,20 @@ namespace Solvimex.Display.Control.CCD
 				bool	isExitsAT	= false;
 				uint	minDvTargetId	= 0xffffffff;
 				uint	minHdmiTargetId	= 0xffffffff;
-				int	dvConueter = 0;
-				int	hdmiConueter = 0;
+				int	dviCounter = 0;
+				int	hdmiCounter = 0;
 				foreach(var wkpath in  item) {
 					if((wkpath.IsTargetAvailable) && (wkpath.OutputConnector == OutputTechnology.DISPLAYPORT_EXTERNAL)) {
 						isExitsAT	= true;
 					}
 					if((wkpath.IsTargetAvailable) && (wkpath.OutputConnector == OutputTechnology.DVI)) {
-						dvConueter ++;
+						dviCounter ++;
 						if(minDvTargetId > wkpath.TargetID) {
 							minDvTargetId = wkpath.TargetID;
 						}
 					}
 					if((wkpath.IsTargetAvailable) && (wkpath.OutputConnector == OutputTechnology.HDMI)) {
-						hdmiConueter ++;
+						hdmiCounter ++;
 						if(minHdmiTargetId > wkpath.TargetID) {
 							minHdmiTargetId = wkpath.TargetID;
 						}
@@ -69,7 +69,7 @@ namespace Solvimex.Display.Control.CCD
 					bool	isCheckHdmi;
 					// A single DVI path is kept as DVI only when DVIMode is set and no HDMI was
 					// marked for DVI. Otherwise that lone DVI becomes DP.
-					if(dvConueter == 1) {
+					if(dviCounter == 1) {
 						isCheckHdmi	= ((hotkeyflag & (uint)Solvimex.Display.DataType.HotKey.DVIMode) != 0)
 									&& (wkHdmiTargetId == 0xffffffff);
 					}
@@ -82,7 +82,7 @@ namespace Solvimex.Display.Control.CCD
 					else if(wkOutputTechnology == OutputTechnology.Unknown) {
 						// An HDMI path becomes DP when it is the only HDMI and HDMIxDPChange is
 						// clear, or when there are several HDMI paths and HDMIxDPChange is set.
-						if(hdmiConueter == 1) {
+						if(hdmiCounter == 1) {
 							if((hotkeyflag & (uint)Solvimex.Display.DataType.HotKey.HDMIxDPChange) == 0) {
 								wkAtTargetId	= minHdmiTargetId;
 							}
