@@ -37,7 +37,7 @@ namespace TDUNotify
                     foreach (DisplayPathInfo info in item)
                     {
                         //Sourceが有ってOutputConnectorが-214748364(OutputTechnology::Invalid)のデータは無視する
-                        if ((int)info.OutputConnector != -214748364 && mgr.IsSavedDisplayPathInfo(info) == false)
+                        if (info.OutputConnector != OutputTechnology.Invalid && mgr.IsSavedDisplayPathInfo(info) == false)
                         {
                             // A failed save is not counted. The path stays unsaved, so a later
                             // call sees it as new again.
